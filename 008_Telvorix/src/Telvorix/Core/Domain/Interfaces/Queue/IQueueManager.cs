@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Telvorix.Core.Domain.Interfaces.Queue
+{
+    public interface IQueueManager
+    {
+        Task AddMessageAsync(string queueName, string message);
+    }
+}

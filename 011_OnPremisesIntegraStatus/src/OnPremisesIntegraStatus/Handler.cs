@@ -1,0 +1,6 @@
+using Telvorix.Integra.Local.Receiver.Plugin;
+
+namespace Telvorix.Analir.OnPremises.Integra.Status{
+    public class Handler : ReceiverActionPluginHandler{
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading;
+
+namespace Telvorix.Integra.Local.Application.Interfaces.Infra
+{
+    public interface IEventListenerAppService
+    {
+        void StartListening(CancellationToken cancellationToken);
+        void StopListening();
+    }
+}

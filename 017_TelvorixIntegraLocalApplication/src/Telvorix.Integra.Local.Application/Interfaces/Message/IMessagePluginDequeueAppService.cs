@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Telvorix.Integra.Local.Application.Contracts.ViewModel;
+
+namespace Telvorix.Integra.Local.Application.Interfaces.Message
+{
+    public interface IMessagePluginDequeueAppService
+    {
+        Task Execute(MessagePluginDequeueVM viewModel);
+        void NotifyNewItemsArrived();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telvorix.Integra.Local.Application.Interfaces.Message
+{
+    public interface IMessagePluginMemoryPoolsCleanerAppService
+    {
+        void Execute();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Telvorix.AnalirLight.Core
+{
+    public enum NotificationType
+    {
+        Info,
+        Warning,
+        Error,
+        OkCancel,
+        YesNo
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telvorix.Integra.Local.Domain.Contracts.Model
+{
+    public class EnvironmentDataBaseConnectionTestModel
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+namespace Telvorix.Integra.Local.Domain.Contracts.Model
+{
+    public class MachineInfoModel
+    {
+        public Guid ETag { get; set; }
+
+        public Guid MachineGuid { get; set; }
+
+        public bool Uploaded { get; set; }
+
+        public string Name { get; set; }
+
+        public IEnumerable<Guid> Installations { get; set; }
+
+        public byte PluginThreads { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace Telvorix.Integra.Local.Domain.Contracts.Model
+{
+    public class MessageResultModel
+    {
+        public DateTime DateTime { get; set; }
+
+        public bool CanRetry { get; set; }
+
+        public bool Success { get; set; }
+
+        public IEnumerable<string> Messages { get; set; }
+    }
+}

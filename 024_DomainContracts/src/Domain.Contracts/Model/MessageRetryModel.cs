@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace Telvorix.Integra.Local.Domain.Contracts.Model
+{
+    public class MessageRetryModel
+    {
+        public IEnumerable<Guid> Ids { get; set; }
+    }
+}

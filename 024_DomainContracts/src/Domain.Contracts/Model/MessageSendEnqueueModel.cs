@@ -1,0 +1,7 @@
+namespace Telvorix.Integra.Local.Domain.Contracts.Model
+{
+    public class MessageSendEnqueueModel
+    {
+        public MessageModel Message { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Telvorix.Integra.Local.Domain.Contracts.Repository
+{
+
+    public interface IIntegraQueueConfigRepository
+    {
+        void FlagUpdateCache();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telvorix.Integra.Local.Application.Contracts.Enum
+{
+    public enum DateSelectionVM
+    {
+        Todos,
+        AfterDays,
+        CurrentDay
+    }
+}

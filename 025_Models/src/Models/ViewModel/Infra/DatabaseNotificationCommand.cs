@@ -1,0 +1,10 @@
+namespace Telvorix.Integra.Local.Application.Contracts.ViewModel.Infra
+{
+    public enum DatabaseNotificationCommand
+    {
+        None = 0,
+        MessageDatabaseCreatedCommand = 128,
+        MessageDatabaseDeletedCommand = 129,
+        QueueDatabaseCreatedCommand = 130
+    }
+}

@@ -1,0 +1,8 @@
+namespace Telvorix.Integra.Local.Application.Contracts.ViewModel
+{
+    public class LoginInfoVM
+    {
+        public string Login { get; set; }
+        public string NumeroCol { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telvorix.Integra.Local.Application.Contracts.ViewModel
+{
+    public class MessagePullingQueryVM
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telvorix.Integra.Local.Application.Contracts.ViewModel.MessageQuery.Group
+{
+    public class MessageQueryGroupPropertyIndexDefVM : MessageQueryPropertyIndexDefVM
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telvorix.Integra.Local.Application.Contracts.ViewModel.MessageQuery.List
+{
+    public class MessageQueryListIndexDefVM : MessageQueryIndexDefVM
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telvorix.Integra.Local.Application.Contracts.ViewModel.MessageQuery.List
+{
+    public class MessageQueryListPropertyIndexDefVM : MessageQueryPropertyIndexDefVM
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telvorix.AnalirLight.Data.Models
+{
+    public class DeclaracaoArquivoModel
+    {
+        public byte[] ArquivoContent;
+    }
+}

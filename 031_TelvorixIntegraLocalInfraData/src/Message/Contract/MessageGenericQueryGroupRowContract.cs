@@ -1,0 +1,7 @@
+namespace Telvorix.Integra.Local.Infra.Data.Message.Contract
+{
+    internal class MessageGenericQueryGroupRowContract
+    {
+        public MessageGenericQueryGroupValueContract Value { get; set; }
+    }
+}

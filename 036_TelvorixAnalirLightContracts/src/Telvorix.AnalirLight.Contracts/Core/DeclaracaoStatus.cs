@@ -1,0 +1,6 @@
+namespace Telvorix.AnalirLight.Contracts.Core
+{
+    internal class DeclaracaoStatus
+    {
+    }
+}

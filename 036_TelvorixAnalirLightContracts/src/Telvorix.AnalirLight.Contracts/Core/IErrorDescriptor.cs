@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Telvorix.AnalirLight.Contracts.Core
+{
+    public class ErrorDescriptor
+    {
+        public IEnumerable<ErrorMessage> ErrorMessages { get; set; }
+        public string SupportCode { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Telvorix.AnalirLight.Contracts
+{
+    public enum FileEventType
+    {
+        FileCreated,
+        FileDeleted,
+        FileRename,
+        FileChange
+    }
+}

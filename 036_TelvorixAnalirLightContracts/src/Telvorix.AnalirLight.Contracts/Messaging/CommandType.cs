@@ -1,0 +1,8 @@
+namespace Telvorix.AnalirLight.Contracts.Messaging
+{
+    public enum CommandType
+    {
+        Create,
+        Cancel
+    }
+}

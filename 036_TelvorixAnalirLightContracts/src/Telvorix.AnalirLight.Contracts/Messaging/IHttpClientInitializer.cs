@@ -1,0 +1,7 @@
+namespace Telvorix.AnalirLight.Contracts.Messaging
+{
+    public interface IHttpClientInitializer
+    {
+        string BaseAddress { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telvorix.AnalirLight.Contracts.Services
+{
+    public class ISchedulerService
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Belvevik.Folha.Afastamento.Domain.Entities.Repositories;
+
+namespace Belvevik.Folha.Afastamento.Infra.Data.Interfaces.Repositories
+{
+    public interface IGpsProOcorrenciasRepository
+    {
+        GpsProOcorrenciasViewModel GetModel();
+
+        string DiretorioGps { get; set; }
+
+        string DiretorioTemplate { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Extensions.Enums
+{
+    public enum TipoFerias : int
+    {
+        [Description("FeriasNormal")]
+        FeriasNormal = 0,
+
+        [Description("FeriasColetivas")]
+        FeriasColetivas = 1
+    }
+}

@@ -1,0 +1,25 @@
+using Belvevik.OnPremises.EContador.Application.Contracts.AppServices;
+using Belvevik.OnPremises.EContador.Domain.Contracts.Loggers;
+using Belvevik.OnPremises.EContador.Domain.Contracts.Loggers.Enums;
+using Belvevik.OnPremises.EContador.Domain.IntegracaoCadastro.Commands;
+using Telvorix.Core.Domain.Interfaces.Notifications;
+using Telvorix.Core.Domain.Messages;
+using Telvorix.Core.Domain.Notifications;
+
+namespace Belvevik.OnPremises.EContador.Application.AppServices
+{
+    public class IntegracaoCadastroAppService : SenderAppService<IntegracaoCadastroCommand>, IIntegracaoCadastroAppService
+    {
+        #region Constructor
+
+        public IntegracaoCadastroAppService(
+            IBusHandler bus, ILogging logging,
+            INotificationHandler<DomainNotification> notification) :
+            base(bus, logging, notification)
+        {
+        }
+        public override string Caller => nameof(IntegracaoCadastroAppService);
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Belvevik.OnPremises.EContador.Domain.Contracts.ViewModel;
+using Belvevik.OnPremises.EContador.Domain.Contracts.Entities;
+
+namespace Belvevik.OnPremises.EContador.Domain.Contracts.Resources.IntegracaoUsuario
+{
+    public interface IUsuarioRequest
+    {
+        ApiUsuarioRequest RetornarUsuarioRequest(IntegracaoUsuario usuario, IEnumerable<string> lstUsuarioEmpresas);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belvevik.OnPremises.EContador.Domain.Contracts.Validations.Interfaces
+{
+    public interface IValidatorAutomacao
+    {
+        bool IsValid();
+    }
+}

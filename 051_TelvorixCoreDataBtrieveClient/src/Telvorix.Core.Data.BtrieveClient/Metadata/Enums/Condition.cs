@@ -1,0 +1,11 @@
+namespace Telvorix.Core.Data.BtrieveClient.Metadata.Enums
+{
+    public enum Condition
+    {
+        End = 0,
+
+        And = 1,
+
+        Or = 2
+    }
+}

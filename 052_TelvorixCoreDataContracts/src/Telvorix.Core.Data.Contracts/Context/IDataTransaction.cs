@@ -1,0 +1,11 @@
+using System;
+
+namespace Telvorix.Core.Data.Contracts.Context
+{
+    public interface IDataTransaction : IDisposable
+    {
+        void BeginTransaction();
+        void RollBack();
+        void Commit();
+    }
+}
