@@ -1,0 +1,9 @@
+namespace Telvorix.Core.Domain.Interfaces.Notifications
+{
+    /// <summary>
+    /// Marker of the messages that notification handlers receive.
+    /// </summary>
+    public interface INotification
+    {
+    }
+}
