@@ -78,11 +78,11 @@ namespace Telvorix.Analir.Sync.Class
                                                 }
 
                                                 // sincroniza arquivo .conf
-                                                var arquivoConfPastaDestino = Directory.GetFiles(pastaDestino, "*.conf").LastOrDefault();
+                                                var arquivoConfPastaDestino = Directory.GetFiles(dir, "*.conf").LastOrDefault();
                                                 if (arquivoConfPastaDestino != null)
                                                 {
                                                     var arquivo = Directory.GetFiles(pastaSincronizarComServidor, "*.conf").LastOrDefault();
-                                                    var quebraArquivoConf = arquivoConfPastaDestino.Split('\\').LastOrDefault();
+                                                    var quebraArquivoConf = arquivoConfPastaDestino.Split('\\', '/').LastOrDefault();
                                                     var arquivoConf = Path.Combine(pastaSincronizarComServidor, quebraArquivoConf);
                                                     System.IO.File.Copy(arquivoConfPastaDestino, arquivoConf, true);
                                                 }
@@ -91,7 +91,7 @@ namespace Telvorix.Analir.Sync.Class
                                         }
                                         else
                                         {
-                                            if (!filesRemetente.Contains(fileXml.Name))
+                                            if (!filesRemetente.Select(Path.GetFileName).Contains(fileXml.Name))
                                             {
                                                 Arquivo.CopiarArquivoEspecifico(pastaRemetente, pastaDestino, nomeArquivoLocal);
                                             }

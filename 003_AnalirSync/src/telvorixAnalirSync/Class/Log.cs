@@ -34,7 +34,7 @@ namespace Telvorix.Analir.Sync.Class
         private static string CriarArquivo()
         {
             string urlOrigem = ConfigurationSettings.AppSettings["arquivoLog"];
-            if (Directory.Exists(urlOrigem))
+            if (!String.IsNullOrEmpty(urlOrigem))
             {
                 var urlDestino = Path.Combine(urlOrigem, "logCompartilhamento");
                 CriarPasta(urlDestino);
