@@ -348,7 +348,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
 
                 //caso a chave da busca local realizada seja diferente da selecionada sai do loop, 
                 //já que é retornado o primeiro valor da busca caso não tenha o valor exato retornado a busca.
-                if (localKey != _key)
+                if (localKey != _key.Trim())
                     yield break;
 
                 yield return dataBuffer;

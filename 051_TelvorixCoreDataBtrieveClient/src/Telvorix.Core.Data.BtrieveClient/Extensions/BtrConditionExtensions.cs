@@ -15,7 +15,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
         /// </summary>
         public static IEnumerable<string> GetKey(this IEnumerable<BtrCondition> conditions, BtrFile file, short keyNumber)
         {
-            var c = file.Index.FirstOrDefault(i => i.Order == keyNumber);
+            var c = file.Index.FirstOrDefault(i => i.Order == keyNumber + 1);
 
             if (c == null)
             {

@@ -14,6 +14,10 @@ namespace Telvorix.Core.Data.BtrieveClient.Metadata.Enums
 
         MaiorOuIgualQue, 
 
-        MenorOuIgualQue
+        MenorOuIgualQue,
+
+        Equal = Igual,
+
+        GreaterThanOrEqual = MaiorOuIgualQue
     }
 }

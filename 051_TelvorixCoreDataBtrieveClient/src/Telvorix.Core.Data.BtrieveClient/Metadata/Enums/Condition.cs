@@ -6,6 +6,10 @@ namespace Telvorix.Core.Data.BtrieveClient.Metadata.Enums
 
         And = 1,
 
-        Or = 2
+        Or = 2,
+
+        AND = And,
+
+        OR = Or
     }
 }

@@ -35,6 +35,18 @@ namespace Telvorix.Core.Data.BtrieveClient.Metadata.Enums
 
         WString = 25,
 
-        WZString = 26
+        WZString = 26,
+
+        Binary = 14,
+
+        E_STRING = CharBTR,
+
+        ALPHANUMERIC = CharBTR,
+
+        DEFINABLE = CharBTR,
+
+        BtrVariant = CharBTR,
+
+        BtrTimestamp = TimeStamp
     }
 }

@@ -6,6 +6,8 @@ namespace Telvorix.Core.Data.BtrieveClient.Metadata.Enums
 
         Left,
 
-        Right
+        Right,
+
+        Body
     }
 }
