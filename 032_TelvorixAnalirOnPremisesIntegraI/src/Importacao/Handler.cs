@@ -71,7 +71,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao
 
                 Log.Create(EnumTipoLog.Info, $"Erro na integração ou não foi possível encontrar o CPF: {integradorReceitaXmlModel.CpfContribuinte} na máquina.");
 
-                return ReceiverActionPluginResult.ForError("Erro na integração");
+                return ReceiverActionPluginResult.ForError("Erro na integração", false);
             }
             catch (TreatException ex)
             {
@@ -85,7 +85,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao
 
                 dataEnd.Success = false;
 
-                return ReceiverActionPluginResult.ForError("Erro na Integracao.");
+                return ReceiverActionPluginResult.ForError("Erro na Integracao.", false);
             }
         }
 

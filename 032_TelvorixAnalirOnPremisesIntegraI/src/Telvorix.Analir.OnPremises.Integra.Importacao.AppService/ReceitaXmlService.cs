@@ -197,7 +197,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                     docLocal.Descendants().FirstOrDefault(x => x.Name.LocalName == "pensaoQuadroAuxiliar").SetAttributeValue("totais", model.RendIsentosXmlModel.PensaoQuadroAuxiliar.Totais);
                     docLocal.Descendants().FirstOrDefault(x => x.Name.LocalName == "pensaoQuadroAuxiliar").SetAttributeValue("totalPrevidenciaOficialTitular", model.RendIsentosXmlModel.PensaoQuadroAuxiliar.TotalPrevidenciaOficialTitular);
                     docLocal.Descendants().FirstOrDefault(x => x.Name.LocalName == "pensaoQuadroAuxiliar").SetAttributeValue("totalRendimento", model.RendIsentosXmlModel.PensaoQuadroAuxiliar.TotalRendimento);
-                    docLocal.Descendants().FirstOrDefault(x => x.Name.LocalName == "pensaoQuadroAuxiliar").SetAttributeValue("totalPrevidenciaOficialDependentes", model.RendIsentosXmlModel.PensaoQuadroAuxiliar.TotalPrevidenciaOficialTitular);
+                    docLocal.Descendants().FirstOrDefault(x => x.Name.LocalName == "pensaoQuadroAuxiliar").SetAttributeValue("totalPrevidenciaOficialDependentes", model.RendIsentosXmlModel.PensaoQuadroAuxiliar.TotalPrevidenciaOficialDependentes);
                 }
             }
             catch (TreatException t)

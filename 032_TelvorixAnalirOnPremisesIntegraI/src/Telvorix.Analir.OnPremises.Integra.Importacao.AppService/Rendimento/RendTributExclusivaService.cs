@@ -69,10 +69,10 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                     outros = Convert.ToDecimal(modelCalculo?.RendTribExclusiva?.Outros);
 
                 decimal? soma13TitularAux = modelCalculo?.RendaPJXml?.ColecaoRendPJTitularXml?.SomaDecimaTerceiro() is not null ?
-                    modelCalculo?.RendaPJXml?.ColecaoRendPJTitularXml?.SomaDecimaTerceiro() : default;
+                    modelCalculo?.RendaPJXml?.ColecaoRendPJTitularXml?.SomaDecimaTerceiro() : 0;
 
                 decimal? soma13DependenteAux = modelCalculo?.RendaPJXml?.ColecaoRendPJDependente?.SomaDecimaTerceiro() is not null ?
-                    modelCalculo?.RendaPJXml?.ColecaoRendPJDependente?.SomaDecimaTerceiro() : default;
+                    modelCalculo?.RendaPJXml?.ColecaoRendPJDependente?.SomaDecimaTerceiro() : 0;
 
                 decimal total = outros;
                 decimal? soma = total + soma13TitularAux;

@@ -269,7 +269,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
             {
                 CriaArquivoBat(pathBatConf, pathArchiveXml);
                 Log.Create(EnumTipoLog.Info, $"pathBatConf: {pathBatConf}" + $"pathArchiveXml: {pathArchiveXml}" + $"pathArchives:{arquivos}");
-                var pathBat = Process.Start(pathBatConf);
+                var pathBat = Process.Start(ComandoBat(pathBatConf));
 
                 if (pathBat.HasExited)
                 {
@@ -343,7 +343,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
         {
             qtde++;
             CriaArquivoBat(pathBatConfLocal, xmlLocal);
-            var pathBat = Process.Start(pathBatConfLocal);
+            var pathBat = Process.Start(ComandoBat(pathBatConfLocal));
 
             if (pathBat.HasExited)
             {
@@ -410,6 +410,10 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                 return ConfigurationSettings.AppSettings["PathAnalirJar"];
             }
         }
+
+        // Só o shell do Windows abre um .bat; fora dele o mesmo comando roda pelo sh.
+        private static ProcessStartInfo ComandoBat(string pathBat) => Path.DirectorySeparatorChar == '\\' ? new ProcessStartInfo(pathBat)
+            : new ProcessStartInfo("sh", $"\"{pathBat.Replace('\\', '/')}\"") { UseShellExecute = false };
 
         private void CreateNodesArray(XElement docXmlReceita, string[] noArrayXml, string[] newNoArrayXml, string nameSpaceXmlReceita)
         {

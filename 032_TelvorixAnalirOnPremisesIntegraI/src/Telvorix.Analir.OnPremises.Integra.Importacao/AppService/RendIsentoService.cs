@@ -79,7 +79,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                 decimal? parcIsentaDependente = model.RendRecebidoAcumulado.ColecaoRendAcmDependente.SomarParcIsenta65Anual();
                 decimal? parcIsentaTitular = model.RendRecebidoAcumulado.ColecaoRendAcmTitular.SomarParcIsenta65Anual();
 
-                decimal? parcIsentaAcumulado = parcIsentaDependente + parcIsentaTitular;
+                decimal? parcIsentaAcumulado = (parcIsentaDependente ?? 0) + (parcIsentaTitular ?? 0);
 
                 model.RendIsentosXmlModel.ParcIsentaAposentadoriaQuadroAuxiliar.Totais =
                     (model.RendIsentosXmlModel.ParcIsentaAposentadoriaQuadroAuxiliar

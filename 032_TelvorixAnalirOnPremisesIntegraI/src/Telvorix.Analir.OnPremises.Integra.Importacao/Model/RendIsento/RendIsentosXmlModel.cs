@@ -40,12 +40,12 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Model.RendIsento
         public string Outros { get { return SomarOutros(); } }
 
         public string SomarTotalizador()
-          => (CastStringToDecimal(ParcIsentaAposentadoria) +
-              CastStringToDecimal(LucroRecebido) +
-              CastStringToDecimal(RendimentoSocio) +
-              CastStringToDecimal(Indenizacoes) +
-              CastStringToDecimal(Pensao) +
-              CastStringToDecimal(Outros)).ToString(CultureInfo.GetCultureInfo("pt-BR"));
+          => (ParcIsentaAposentadoria.CastStringToDecimal() +
+              LucroRecebido.CastStringToDecimal() +
+              RendimentoSocio.CastStringToDecimal() +
+              Indenizacoes.CastStringToDecimal() +
+              Pensao.CastStringToDecimal() +
+              Outros.CastStringToDecimal()).ToString(CultureInfo.GetCultureInfo("pt-BR"));
 
         public string SomarPensao() => PensaoQuadroAuxiliar.Totais;
         public string SomarOutros() => OutrosQuadroAuxiliar.Totais;

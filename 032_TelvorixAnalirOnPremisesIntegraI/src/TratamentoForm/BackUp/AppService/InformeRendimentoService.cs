@@ -30,7 +30,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
         {
             try
             {
-                var maiorFontePagadora = model.RendaPJXml.ColecaoRendPJTitularXml.ItemRendaPJXml.FirstOrDefault(x => x.RendRecebidoPJ == model.RendaPJXml.ColecaoRendPJTitularXml.ItemRendaPJXml.Max(y => y.RendRecebidoPJ));
+                var maiorFontePagadora = model.RendaPJXml.ColecaoRendPJTitularXml.ItemRendaPJXml.OrderByDescending(y => y.RendRecebidoPJ.CastStringToDecimal()).FirstOrDefault();
 
                 model.RendaPJXml.ColecaoRendPJTitularXml.NiMaiorFontePagadora = maiorFontePagadora.NIFontePagadora;
                 model.RendaPJXml.ColecaoRendPJTitularXml.TotaisContribuicaoPrevOficial = model.RendaPJXml.ColecaoRendPJTitularXml.SomaContribuicaoPrevOficial()?.ToString();
@@ -54,7 +54,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
         {
             try
             {
-                var DependentemaiorFontePagadora = model.RendaPJXml.ColecaoRendPJDependente.ItemRendaPJDependente.FirstOrDefault(x => x.RendRecebidoPJ == model.RendaPJXml.ColecaoRendPJDependente.ItemRendaPJDependente.Max(y => y.RendRecebidoPJ));
+                var DependentemaiorFontePagadora = model.RendaPJXml.ColecaoRendPJDependente.ItemRendaPJDependente.OrderByDescending(y => y.RendRecebidoPJ.CastStringToDecimal()).FirstOrDefault();
 
                 model.RendaPJXml.ColecaoRendPJDependente.NiMaiorFontePagadora = DependentemaiorFontePagadora.NIFontePagadora;
                 model.RendaPJXml.ColecaoRendPJDependente.TotaisContribuicaoPrevOficial = model.RendaPJXml.ColecaoRendPJDependente.SomaContribuicaoPrevOficial()?.ToString().TreatDecimalValue();

@@ -136,7 +136,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Extensions
         /// </summary>
         /// <param name="docLocal">Local do documento</param>
         /// <param name="cpf">CPF do documento</param>
-        public static void ReplaceCpf(XElement docLocal, string cpf)
+        public static void ReplaceCpf(this XElement docLocal, string cpf)
         {
             var xmlAttribute = docLocal.Descendants().FirstOrDefault(x => x.Name.LocalName == "identificadorDec")
                                         .Attributes("cpf").FirstOrDefault();
@@ -156,7 +156,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Extensions
         /// </summary>
         /// <param name="docLocal">Local do documento</param>
         /// <param name="nome">nome do documento</param>
-        public static void ReplaceNomeContribuinte(XElement docLocal, string nome)
+        public static void ReplaceNomeContribuinte(this XElement docLocal, string nome)
         {
             if (!string.IsNullOrEmpty(nome))
             {
@@ -180,7 +180,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Extensions
         /// Remove sujeira xmlns="" da tag dec
         /// </summary>
         /// <param name="docLocal">Local do documento</param>
-        public static XElement RemoveSujeiraXmlns(XElement docLocal)
+        public static XElement RemoveSujeiraXmlns(this XElement docLocal)
         {
             try
             {
