@@ -9,49 +9,52 @@ namespace Telvorix.AnalirLight.ViewModel
     {
         public static void Configure()
         {
-            ConfigureDeclaracao();
-            ConfigureDeclaracaoArquivoSincronizar();
-            ConfigureDeclaracaoViewModel();
+            Mapper.Initialize(cfg =>
+            {
+            ConfigureDeclaracao(cfg);
+            ConfigureDeclaracaoArquivoSincronizar(cfg);
+            ConfigureDeclaracaoViewModel(cfg);
+            });
         }
 
-        private static void ConfigureDeclaracaoViewModel()
+        private static void ConfigureDeclaracaoViewModel(IMapperConfigurationExpression cfg)
         {
-            Mapper.CreateMap<DeclaracaoArquivoSincronizarDetail, DeclaracaoViewModel>()
+            cfg.CreateMap<DeclaracaoArquivoSincronizarDetail, DeclaracaoViewModel>()
                 .ForMember(d => d.DataSincronizar, o => { o.MapFrom(c => c.UltimaDataSincronizar); });
 
-            Mapper.CreateMap<DeclaracaoViewModel, DeclaracaoArquivoSincronizarDetail>()
+            cfg.CreateMap<DeclaracaoViewModel, DeclaracaoArquivoSincronizarDetail>()
                 .ForMember(d => d.CriacaoPor, o => o.Ignore())
                 .ForMember(d => d.AtualizadoPor, o => o.Ignore())
                 .ForMember(d => d.UltimaDataSincronizar, o => { o.MapFrom(c => c.DataSincronizar); })
                 .ForMember(d => d.PrimeiraDataSincronizar, o => o.Ignore());
         }
 
-        private static void ConfigureDeclaracaoArquivoSincronizar()
+        private static void ConfigureDeclaracaoArquivoSincronizar(IMapperConfigurationExpression cfg)
         {
-            Mapper.CreateMap<DeclaracaoArquivoDetail, DeclaracaoArquivoSincronizarDetail>()
+            cfg.CreateMap<DeclaracaoArquivoDetail, DeclaracaoArquivoSincronizarDetail>()
           .ForMember(d => d.UltimaDataSincronizar, o => o.Ignore())
                   .ForMember(d => d.PrimeiraDataSincronizar, o => o.Ignore())
            .ForMember(d => d.CriacaoPor, o => o.Ignore())
            .ForMember(d => d.AtualizadoPor, o => o.Ignore());
 
-            Mapper.CreateMap<DeclaracaoArquivoSincronizarDetail, DeclaracaoArquivoDetail>()
+            cfg.CreateMap<DeclaracaoArquivoSincronizarDetail, DeclaracaoArquivoDetail>()
       .ForMember(d => d.DataArquivoCriacao, o => o.Ignore())
            .ForMember(d => d.ArquivoNome, o => o.Ignore())
            .ForMember(d => d.LicenseNumeroCol, o => o.Ignore())
             .ForMember(d => d.Path, o => o.Ignore())
             .ForMember(d => d.DataArquivoAtualizacao, o => o.Ignore());
 
-            Mapper.CreateMap<DeclaracaoArquivoDetail, DeclaracaoArquivoSincronizarDetail>();
+            cfg.CreateMap<DeclaracaoArquivoDetail, DeclaracaoArquivoSincronizarDetail>();
 
-            Mapper.CreateMap<DeclaracaoArquivoSincronizarDetail, DeclaracaoArquivoDetail>();
+            cfg.CreateMap<DeclaracaoArquivoSincronizarDetail, DeclaracaoArquivoDetail>();
         }
 
-        private static void ConfigureDeclaracao()
+        private static void ConfigureDeclaracao(IMapperConfigurationExpression cfg)
         {
-            Mapper.CreateMap<DeclaracaoArquivoDetail, Declaracao>()
+            cfg.CreateMap<DeclaracaoArquivoDetail, Declaracao>()
             .ForMember(d => d.ArquivoContent, o => o.Ignore());
 
-            Mapper.CreateMap<Declaracao, DeclaracaoArquivoDetail>();
+            cfg.CreateMap<Declaracao, DeclaracaoArquivoDetail>();
 
         }
     }

@@ -16,6 +16,7 @@ using Telvorix.AnalirLight.Core.Core;
 using Telvorix.AnalirLight.Core.Infra;
 using Telvorix.AnalirLight.Core.UI.ViewModel.Base;
 using Telvorix.AnalirLight.Data.Models;
+using Telvorix.AnalirLight.Messaging;
 using Telvorix.AnalirLight.Messaging.Http;
 using Telvorix.AnalirLight.Security;
 using Application = System.Windows.Application;
@@ -178,7 +179,7 @@ namespace Telvorix.AnalirLight.ViewModel
                     _eventBus.Publish(new NotifyUserContextRefreshEvent());
                     SaveVersaoInformacao();
                     _eventBus.Publish(new ToggleLoadingEvent { Show = false });
-
+                    isAuthenticated = true;
                 }
                 catch (UnauthorizedAccessException ex)
                 {
@@ -186,8 +187,6 @@ namespace Telvorix.AnalirLight.ViewModel
                     _logger.Error(ex);
                     isAuthenticated = false;
                 }
-
-                isAuthenticated = true;
             }
 
             if (!isAuthenticated)

@@ -63,7 +63,7 @@ namespace Telvorix.AnalirLight.Persistence
 
         public int CreateTable<T>()
         {
-            return base.CreateTable<T>(CreateFlags.None);
+            return (int)base.CreateTable<T>(CreateFlags.None);
         }
 
 

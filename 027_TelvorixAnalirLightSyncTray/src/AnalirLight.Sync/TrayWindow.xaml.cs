@@ -31,7 +31,7 @@ namespace Telvorix.AnalirLight.Publication
             this.DataContext = new TrayWindowViewModel(this);
 
             this._logger = TelvorixDepedencyContainer.Get<Logger<App>>();
-            this._eventBus = TelvorixDepedencyContainer.Get<EventBus>();
+            this._eventBus = TelvorixDepedencyContainer.Get<IEventBus>();
             this._repository = TelvorixDepedencyContainer.Get<IRepository>();
         }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using FluentValidation;
 using Telvorix.AnalirLight.Contracts.Core;
 using Telvorix.AnalirLight.Resources;
 using Telvorix.AnalirLight.ViewModel.Validation;

@@ -97,7 +97,7 @@ namespace Telvorix.AnalirLight.ViewModel
             _cacheItemPolicyFolder.AbsoluteExpiration = DateTimeOffset.Now.AddMilliseconds(CacheTimeMilliseconds);
             _memFolderCache.AddOrGetExisting(e.Name, e, _cacheItemPolicyFolder);
 
-            _logger.Log(new LogEntry { Message = "Delete file in azure", Event = LogEventType.Information });
+            _logger.Log(new LogEntry { Message = "Delete file in azure", Event = LogEventType.Info });
         }
 
         private FileInfo[] getFilesFromFolder(string fullPath)
@@ -123,7 +123,7 @@ namespace Telvorix.AnalirLight.ViewModel
                        });
 
 
-            _logger.Log(new LogEntry { Message = "Delete file in azure", Event = LogEventType.Information });
+            _logger.Log(new LogEntry { Message = "Delete file in azure", Event = LogEventType.Info });
         }
 
         private void Watcher_Renamed(object sender, RenamedEventArgs e)
@@ -131,7 +131,7 @@ namespace Telvorix.AnalirLight.ViewModel
             _cacheItemPolicy.AbsoluteExpiration = DateTimeOffset.Now.AddMilliseconds(CacheTimeMilliseconds);
             _memCache.AddOrGetExisting(e.Name, e, _cacheItemPolicy);
 
-            _logger.Log(new LogEntry { Message = "change file name in azure", Event = LogEventType.Information });
+            _logger.Log(new LogEntry { Message = "change file name in azure", Event = LogEventType.Info });
         }
 
         private void Watcher_Created(Object sender, FileSystemEventArgs e)

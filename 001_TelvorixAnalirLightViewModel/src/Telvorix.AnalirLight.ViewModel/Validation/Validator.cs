@@ -33,12 +33,13 @@ namespace Telvorix.AnalirLight.ViewModel.Validation
             return base.RuleFor(expression);
         }
 
-        public override ValidationResult Validate(T instance)
+        public override ValidationResult Validate(ValidationContext<T> context)
         {
+            var instance = context.InstanceToValidate;
             var dataAnnotationErrors = _dataAnnotationsValidatorStrategy.Validate(instance);
             var errors = new List<ValidationFailure>();
             var dataAnnotationsValidationResult = new ValidationResult(dataAnnotationErrors);
-            var fluentValidationResult = base.Validate(instance);
+            var fluentValidationResult = base.Validate(context);
 
             foreach (var error in dataAnnotationsValidationResult.Errors)
                 errors.Add(error);

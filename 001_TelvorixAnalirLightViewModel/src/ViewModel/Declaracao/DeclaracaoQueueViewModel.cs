@@ -61,7 +61,7 @@ namespace Telvorix.AnalirLight.ViewModel
             }
         }
 
-        public ICommand EnableForResyncAllFailDeclaracao
+        public System.Windows.Input.ICommand EnableForResyncAllFailDeclaracao
         {
             get
             {

@@ -5,7 +5,7 @@ namespace Telvorix.AnalirLight.Contracts.Security
 {
     public interface ITokenProvider
     {
-        Task<RefreshTokenHandler> GetRefreshTokenHandlerAsync(string accessToken = null);
+        Task<System.Net.Http.DelegatingHandler> GetRefreshTokenHandlerAsync(string accessToken = null);
         
         Task CleanLoginAsync();
         

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Telvorix.AnalirLight.Contracts;
 using Telvorix.AnalirLight.Contracts.Core;
+using Telvorix.AnalirLight.Contracts.Infra;
 using Telvorix.AnalirLight.Contracts.Messaging;
 using Telvorix.AnalirLight.Contracts.Persistence;
 using Telvorix.AnalirLight.Contracts.Services;
