@@ -108,8 +108,8 @@ namespace Telvorix.Integra.Local.CrossCutting.Security.Login
 
         private string EncryptAuthenticationCode(string value)
         {
-            var keyOperational = "AUTHORIZATION_CODE_KEY_PLACEHOLDER";
-            var ivOperational = "AUTHORIZATION_CODE_IV_PLACEHOLDER";
+            var keyOperational = LoginCryptKeys.AuthorizationCodeKey;
+            var ivOperational = LoginCryptKeys.AuthorizationCodeIV;
 
             var encryptAuthenticationCode = _symmetricCrypt.Encrypt(value, keyOperational, ivOperational);
             return encryptAuthenticationCode;
@@ -117,8 +117,8 @@ namespace Telvorix.Integra.Local.CrossCutting.Security.Login
 
         private string DecryptParameters(string encryptedValue)
         {
-            var keyOperational = "LOGIN_PARAMETERS_KEY_PLACEHOLDER";
-            var ivOperational = "LOGIN_PARAMETERS_IV_PLACEHOLDER";
+            var keyOperational = LoginCryptKeys.LoginParametersKey;
+            var ivOperational = LoginCryptKeys.LoginParametersIV;
 
             var parametersDecrypt = _symmetricCrypt.Decrypt(encryptedValue, keyOperational, ivOperational);
             return parametersDecrypt;

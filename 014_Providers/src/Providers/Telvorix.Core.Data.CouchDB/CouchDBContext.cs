@@ -109,7 +109,10 @@ namespace Telvorix.Core.Data.CouchDB
                 if(!response.IsSuccessStatusCode && response.StatusCode != System.Net.HttpStatusCode.PreconditionFailed)
                     response.EnsureSuccessStatusCode();
                 else
+                {
+                    _databasesCache.TryRemove("_all_dbs", out _);
                     return true;
+                }
             }
 
             return false;

@@ -29,6 +29,7 @@ using Telvorix.Integra.Local.Infra.Data.Infra;
 using Telvorix.Integra.Local.Infra.Data.Message;
 using Telvorix.Integra.Local.Infra.Interfaces;
 using System;
+using System.Runtime.CompilerServices;
 
 namespace Telvorix.Integra.Local.CrossCutting.IoC
 {
@@ -167,6 +168,35 @@ namespace Telvorix.Integra.Local.CrossCutting.IoC
             coreInjector.Register<IJwtTokenManager, JwtTokenManager>();
 
             return coreInjector;
+        }
+
+        private static readonly ConditionalWeakTable<CoreInjector, Tuple<IIntegraConfig, Func<PluginPoolConfig>>> _repositoryConfigs =
+            new ConditionalWeakTable<CoreInjector, Tuple<IIntegraConfig, Func<PluginPoolConfig>>>();
+
+        /// <summary>
+        /// Insere provedoras de serviços de funcionalidades suplementares e guarda a configuração usada por AddRepository()
+        /// </summary>
+        public static CoreInjector AddCrossCutting(
+            this CoreInjector coreInjector,
+            IIntegraConfig config,
+            Func<PluginPoolConfig> pluginPoolConfigCreator = null)
+        {
+            AddCrossCutting(coreInjector);
+            _repositoryConfigs.Add(coreInjector, Tuple.Create(config, pluginPoolConfigCreator));
+
+            return coreInjector;
+        }
+
+        /// <summary>
+        /// Insere repositórios na aplicação com a configuração dada em AddCrossCutting(config[, pluginPoolConfigCreator])
+        /// </summary>
+        public static CoreInjector AddRepository(
+            this CoreInjector coreInjector)
+        {
+            if (coreInjector == null || !_repositoryConfigs.TryGetValue(coreInjector, out var configs))
+                throw new InvalidOperationException("AddCrossCutting(config) deve ser chamado antes de AddRepository().");
+
+            return AddRepository(coreInjector, configs.Item1, configs.Item2);
         }
     }
 }

@@ -1,9 +1,9 @@
 using AutoMapper;
-using Domain = Telvorix.Integra.Local.Domain.Contracts;
 using Health = Telvorix.Integra.Local.Application.Contracts.ViewModel.Health;
 
 namespace Telvorix.Integra.Local.Application.Mapper
 {
+    using Domain = Telvorix.Integra.Local.Domain.Contracts;
     public class ViewModelToDomainMappingProfile : Profile
     {
         public ViewModelToDomainMappingProfile()

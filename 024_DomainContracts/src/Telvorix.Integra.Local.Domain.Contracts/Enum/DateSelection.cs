@@ -4,6 +4,7 @@ namespace Telvorix.Integra.Local.Domain.Contracts.Enum
     {
         Todos = 0,
         AfterDays = 1,
-        CurrentDay = 2
+        CurrentDay = 2,
+        All = Todos, LastDays = AfterDays, Today = CurrentDay
     }
 }

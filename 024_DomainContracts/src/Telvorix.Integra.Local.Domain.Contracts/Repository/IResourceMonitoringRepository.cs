@@ -12,6 +12,6 @@ namespace Telvorix.Integra.Local.Domain.Contracts.Repository
 
         void SetValue(string sessionKey, string key, object value);
 
-        void SetValues(string sessionKey, IEnumerable<KeyValuePair<string, object>> keyValuePairs);
+        void SetValues(string sessionKey, params KeyValuePair<string, object>[] keyValuePairs);
     }
 }

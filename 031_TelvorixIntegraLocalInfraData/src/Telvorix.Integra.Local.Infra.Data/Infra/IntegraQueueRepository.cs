@@ -12,7 +12,7 @@ using Telvorix.Integra.Local.Application.Contracts.ViewModel;
 using Telvorix.Integra.Local.Domain.Contracts.Infra;
 using Telvorix.Integra.Local.Domain.Contracts.CrossCutting.IntegraError;
 using Telvorix.Integra.Local.Domain.Contracts.CrossCutting.Log;
-using Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
+using static Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
 using Telvorix.Integra.Local.Domain.Contracts.Model.Infra;
 using Telvorix.Integra.Local.Domain.Contracts.Repository;
@@ -110,7 +110,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
                 queueInfos.Add(new IntegraQueueInfoResultVM()
                 {
                     Name = Regex.Replace((string)database["db_name"], "^" + GetDataBase(string.Empty) + "-?", string.Empty),
-                    ItemCount = (int)database["doc_count"]
+                    ItemCount = (int?)JObject.Parse(_couchDBContext.GetAsync(queueDatabase, "_design/QUEUE/_view/_default?reduce=true").GetAwaiter().GetResult() ?? "{}")["rows"]?.FirstOrDefault()?["value"] ?? 0
                 });
             }
             return queueInfos;

@@ -45,7 +45,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             sessionData.AddOrUpdate(key, value, (oldKey, oldValue) => value);
         }
 
-        public void SetValues(string sessionKey, IEnumerable<KeyValuePair<string, object>> keyValuePairs)
+        public void SetValues(string sessionKey, params KeyValuePair<string, object>[] keyValuePairs)
         {
             if (keyValuePairs == null)
             {

@@ -524,7 +524,7 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
             var dataCompetenciaInicio = new DateTime(competencia.Year, competencia.Month, 1);
             var dataCompetenciaFim = new DateTime(competencia.Year, competencia.Month, competencia.UltimoDiaMes());
 
-            ocorrenciaFim = string.IsNullOrWhiteSpace(funcionario.DemissaoData) ? ocorrenciaFim : funcionario.DemissaoData.ConverterFormatoData();
+            ocorrenciaFim = string.IsNullOrWhiteSpace(funcionario.DemissaoData) || funcionario.DemissaoData.ConverterFormatoData() > ocorrenciaFim ? ocorrenciaFim : funcionario.DemissaoData.ConverterFormatoData();
             retorno.TotalDiasAfastamento = (int) ocorrenciaFim.Subtract(dataCompetenciaInicio).TotalDays + 1;
 
             var desligamentoMesCompetencia = !string.IsNullOrWhiteSpace(funcionario.DemissaoData) && funcionario.DemissaoData.Substring(0, 6) == comp;
@@ -547,6 +547,7 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
 
             //Feriado nacionais
             feriados.AddRange(_calendaaaaRepository.RetornarFeriadosNacionais(dataCompetenciaInicio));
+            if (strategy != null) feriados.RemoveAll(f => dataCompetenciaInicio.AddDays(f.DiaMes - 1) < strategy.CompetenciaInicio.Date || dataCompetenciaInicio.AddDays(f.DiaMes - 1) > strategy.CompetenciaFim.Date);
 
             var (item1, item2) = _calendarioService.RetornarQtdFeriados(funcionario.Empresa.EnderecoUf, funcionario.Empresa.GpsCodigoIbge,
                 funcionario.AdmissaoCodigoSindicato, feriados);

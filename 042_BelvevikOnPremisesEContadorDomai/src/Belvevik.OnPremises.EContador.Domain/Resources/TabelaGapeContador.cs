@@ -1,6 +1,6 @@
 namespace Belvevik.OnPremises.EContador.Domain.Resources
 {
-    public struct TabelaGapeContador
+    public class TabelaGapeContador
     {
         public int Tipo;
         public string CodigoGap;

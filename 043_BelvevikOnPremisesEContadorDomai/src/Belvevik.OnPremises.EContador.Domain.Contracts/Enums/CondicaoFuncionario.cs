@@ -24,5 +24,6 @@ namespace Belvevik.OnPremises.EContador.Domain.Contracts.Enums
 
         [Description("Jogador Emprestado")]
         JogadorEmprestado,
+        Inativo = Desligado,
     }
 }

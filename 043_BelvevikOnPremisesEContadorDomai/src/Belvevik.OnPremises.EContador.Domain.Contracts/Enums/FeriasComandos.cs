@@ -6,6 +6,10 @@ namespace Belvevik.OnPremises.EContador.Domain.Contracts.Enums
         ConfirmarAgendamento,
         ConfirmarFerias,
         CancelarFerias,
-        ExcluirAgendamento
+        ExcluirAgendamento,
+        AnularAgendamento,
+        // Outros nomes usados pelo código para os mesmos valores gravados no banco.
+        Nenhum = None, Adicionar = None, Confirmar = ConfirmarAgendamento, Ferias = ConfirmarFerias,
+        Cancelar = CancelarFerias, Excluir = ExcluirAgendamento, Anular = AnularAgendamento
     }
 }

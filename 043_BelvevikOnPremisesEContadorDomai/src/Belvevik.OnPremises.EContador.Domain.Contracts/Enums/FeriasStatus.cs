@@ -7,6 +7,9 @@ namespace Belvevik.OnPremises.EContador.Domain.Contracts.Enums
         AgendamentoExcluido,
         FeriasConfirmadas,
         FeriasCanceladas,
-        FeriasAnuladas
+        FeriasAnuladas,
+        // Outros nomes usados pelo código para os mesmos valores gravados no banco.
+        NaoAnalisado = AguardandoConfirmacao, Pendente = AguardandoConfirmacao, Confirmado = AgendamentoConfirmado,
+        Erro = AgendamentoExcluido, Finalizado = FeriasConfirmadas
     }
 }

@@ -8,7 +8,7 @@ using Telvorix.Core.Domain.Notifications;
 
 namespace Belvevik.OnPremises.EContador.Domain.Contracts.Validations
 {
-    public abstract class Validator <TSource> : AbstractValidator<TSource>, IValidator<TSource >
+    public abstract class Validator <TSource> : AbstractValidator<TSource>, Interfaces.IValidator<TSource >
     {
         readonly IBusHandler _bus;
 

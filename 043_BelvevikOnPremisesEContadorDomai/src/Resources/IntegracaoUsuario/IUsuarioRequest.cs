@@ -6,6 +6,6 @@ namespace Belvevik.OnPremises.EContador.Domain.Contracts.Resources.IntegracaoUsu
 {
     public interface IUsuarioRequest
     {
-        ApiUsuarioRequest RetornarUsuarioRequest(IntegracaoUsuario usuario, IEnumerable<string> lstUsuarioEmpresas);
+        ApiUsuarioRequest RetornarUsuarioRequest(Entities.IntegracaoUsuario usuario, IEnumerable<string> lstUsuarioEmpresas);
     }
 }

@@ -11,7 +11,7 @@ using Telvorix.Core.Domain.Handlers;
 using Telvorix.Core.Domain.Messages;
 using Telvorix.Integra.Local.Domain.Contracts.CrossCutting.Log;
 using Telvorix.Integra.Local.Domain.Contracts.Enum;
-using Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
+using static Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
 using Telvorix.Integra.Local.Domain.Contracts.Model.Infra;
 using Telvorix.Integra.Local.Domain.Contracts.Repository;

@@ -6,7 +6,7 @@ using Telvorix.Core.Domain.Interfaces.Queries;
 using Telvorix.Core.Domain.Interfaces.Repositories;
 using Telvorix.Core.Domain.Messages;
 using Telvorix.Integra.Local.Domain.Contracts.CrossCutting.Log;
-using Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
+using static Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
 using Telvorix.Integra.Local.Domain.Contracts.Model.Infra;
 using Telvorix.Integra.Local.Domain.Contracts.Repository;

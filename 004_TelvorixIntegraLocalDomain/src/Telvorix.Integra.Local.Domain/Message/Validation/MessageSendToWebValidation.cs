@@ -15,11 +15,11 @@ namespace Telvorix.Integra.Local.Domain.Message.Validation
         /// </summary>
         public MessageSendToWebValidation()
         {
-            RuleFor(m => m.Entity.NumeroCol).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendToWebModel.NumeroCol)))
-                                          .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendToWebModel.NumeroCol)));
+            RuleFor(m => m.Entity.NumeroCol).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendModel.NumeroCol)))
+                                          .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendModel.NumeroCol)));
 
-            RuleFor(m => m.Entity.Messages).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendToWebModel.Messages)))
-                                          .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendToWebModel.Messages)));
+            RuleFor(m => m.Entity.Messages).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendModel.Messages)))
+                                          .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageSendModel.Messages)));
         }
     }
 }

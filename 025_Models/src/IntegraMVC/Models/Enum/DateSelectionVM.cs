@@ -4,6 +4,7 @@ namespace Telvorix.Integra.Local.Application.Contracts.Enum
     {
         Todos,
         AfterDays,
-        CurrentDay
+        CurrentDay,
+        PassadoDoSempre = Todos, PassadoRecente = AfterDays
     }
 }

@@ -5,6 +5,7 @@ namespace Telvorix.Integra.Local.Application.Contracts.ViewModel.Infra
         None = 0,
         MessageDatabaseCreatedCommand = 128,
         MessageDatabaseDeletedCommand = 129,
-        QueueDatabaseCreatedCommand = 130
+        QueueDatabaseCreatedCommand = 130,
+        MessageDatabaseCreated = 128, MessageDatabaseDeleted = 129, QueueDatabaseCreated = 130
     }
 }

@@ -5,6 +5,7 @@ namespace Telvorix.Integra.Local.Application.Contracts.ViewModel.Infra
         None = 0,
         RequestMessageProcessingCommand = 128,
         RequestResourcesUsage = 129,
-        RequestPluginInitializeTelemetry = 130
+        RequestPluginInitializeTelemetry = 130,
+        MessageProcessingRequest = 128, MessageProcessingResourceUsageRequest = 129, MessageProcessingTelemetryRequest = 130
     }
 }

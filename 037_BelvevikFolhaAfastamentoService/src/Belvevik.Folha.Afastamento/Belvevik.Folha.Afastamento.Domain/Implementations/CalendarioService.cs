@@ -29,7 +29,7 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
             return (qtdFeriados, qtdFeriadoDomingo);
         }
 
-        public (int DiasUteisBrutos, int DiasNaoUteisBrutos) RetornarDiasUteisNaoUteis(DateTime dataInicio, DateTime dataFim, int feriados, int feriadosDomingo)
+        public (int diasUteis, int diasNaoUteis) RetornarDiasUteisNaoUteis(DateTime dataInicio, DateTime dataFim, int feriados, int feriadosDomingo)
         {
             var diasNaoUteisDominigo = 0;
             var qntDias = (int)dataFim.Subtract(dataInicio).TotalDays + 1;

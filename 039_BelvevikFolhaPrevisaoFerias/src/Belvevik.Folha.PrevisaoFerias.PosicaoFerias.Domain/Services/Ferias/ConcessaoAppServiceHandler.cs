@@ -20,6 +20,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Services.Ferias
 
             switch (concessaoLimite)
             {
+                case ConcessaoLimite.Origem:
                 case ConcessaoLimite.Saldo:
                     return periodoAquisitivoFim.AddYears(1).AddDays(saldo * -1);
                 case ConcessaoLimite.TrintaDias:

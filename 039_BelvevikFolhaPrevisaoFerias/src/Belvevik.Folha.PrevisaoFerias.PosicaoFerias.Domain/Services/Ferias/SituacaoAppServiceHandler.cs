@@ -42,7 +42,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Services.Ferias
                 return SituacaoFerias.PerdidoAfastamento;
             }
 
-            if (saldo < 0 && diasPerdido > 0)
+            if (saldo <= 0 && diasPerdido > 0)
             {
                 return SituacaoFerias.PerdidoFaltas;
             }

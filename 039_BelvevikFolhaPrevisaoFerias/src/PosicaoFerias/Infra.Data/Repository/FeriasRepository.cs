@@ -40,7 +40,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Infra.Data.Repository
             var diretorioGpsUtilizar = diretorioGps + "\\GPS\\";
             var diretorioTemplateUtilizar = diretorioTemplate + "\\TemplateBTR\\";
 
-            var filtro = Helpers.InverterData(periodoFim.ToString());
+            var filtro = Helpers.InverterData(periodoFim.ToString("ddMMyyyy"));
 
             var ferias =
                 BtrManager
@@ -73,7 +73,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Infra.Data.Repository
             var diretorioGpsUtilizar = diretorioGps + "\\GPS\\";
             var diretorioTemplateUtilizar = diretorioTemplate + "\\TemplateBTR\\";
 
-            var filtro = Helpers.InverterData(periodoInico.ToString());
+            var filtro = Helpers.InverterData(periodoInico.ToString("ddMMyyyy"));
 
             var ferias =
                 BtrManager
@@ -82,7 +82,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Infra.Data.Repository
                     .Select<FeriasViewModel>()
                     .Where(f => f.EmpresaCodigo, BtrOperator.Equal, empresaCodigo, FieldDefinition.BtrVariant)
                     .And(f => f.FuncionarioCodigo, BtrOperator.Equal, funcionarioCodigo, FieldDefinition.BtrVariant)
-                    .And(f => f.PeriodoAquisitivoInicio, BtrOperator.GreaterThanOrEqual, filtro, FieldDefinition.BtrVariant)
+                    .And(f => f.PeriodoAquisitivoInicio, BtrOperator.MenorOuIgualQue, filtro, FieldDefinition.BtrVariant)
                     .GetAsync()
                     .OrderByDescending(p => p.PeriodoAquisitivoInicio)
                     .ThenByDescending(c => c.Competencia)

@@ -1,6 +1,5 @@
 using Belvevik.OnPremises.EContador.Application.Contracts.AppServices;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Loggers;
-using Belvevik.OnPremises.EContador.Domain.Contracts.Loggers.Enums;
 using Belvevik.OnPremises.EContador.Domain.IntegracaoCadastro.Commands;
 using Telvorix.Core.Domain.Interfaces.Notifications;
 using Telvorix.Core.Domain.Messages;

@@ -2,7 +2,6 @@ using Belvevik.OnPremises.EContador.Domain.IntegracaoCadastro.Commands;
 using Telvorix.Core.Domain.Messages;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Validations;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Resources;
-using Belvevik.OnPremises.EContador.Domain.Contracts.Resources.IntegracaoCadastro;
 using FluentValidation;
 
 namespace Belvevik.OnPremises.EContador.Domain.IntegracaoCadastro.Validations

@@ -8,7 +8,6 @@ using System;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Repositories.Documentos;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Entities;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Entities.Documentos;
-using Belvevik.OnPremises.EContador.Domain.Contracts.Resources.OnPremises.Documentos;
 using System.Linq;
 using Belvevik.OnPremises.EContador.Domain.IntegracaoDocumento.Commands;
 using Belvevik.OnPremises.EContador.Domain.IntegracaoLog.Commands;

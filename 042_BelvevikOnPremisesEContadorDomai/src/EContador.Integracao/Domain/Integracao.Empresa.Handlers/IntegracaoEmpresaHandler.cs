@@ -78,8 +78,8 @@ namespace Belvevik.OnPremises.EContador.Domain.IntegracaoEmpresa.Handlers
                             apiEmpresasRequest,
                             lstEmpresasIntegracao[j].EmpresaIntegracaoId,
                             lstEmpresasIntegracao[j].IntegracaoComando,
-                            lstProemp[0].ProempConfigId));
-                        return;
+                            lstProemp[i].ProempConfigId));
+                        continue;
                     }
                     else
                     {
@@ -89,7 +89,7 @@ namespace Belvevik.OnPremises.EContador.Domain.IntegracaoEmpresa.Handlers
                              apiEmpresasRequest,
                              lstEmpresasIntegracao[j].EmpresaIntegracaoId,
                              lstEmpresasIntegracao[j].IntegracaoComando,
-                             lstProemp[0].ProempConfigId));
+                             lstProemp[i].ProempConfigId));
                     }
                 }
             }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Telvorix.Core.Domain.Handlers;
 using Telvorix.Core.Domain.Messages;
-using Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
+using static Telvorix.Integra.Local.Domain.Contracts.Infra.DomainEvents;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
 using Telvorix.Integra.Local.Domain.Contracts.Model.Infra;
 using Telvorix.Integra.Local.Domain.Contracts.Repository;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Reactive.Linq;
 using System.Timers;
-using Telvorix.Core.Domain.Utils;
 using Telvorix.Integra.Local.Application.Interfaces.Infra;
 
 namespace Telvorix.Integra.Local.Application.AppServices.Infra

@@ -14,6 +14,9 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Enums
         TrintaDias = 1,
 
         [Description("SessentaDias")]
-        SessentaDias = 2
+        SessentaDias = 2,
+
+        [Description("Origem")]
+        Origem = 3
     }
 }

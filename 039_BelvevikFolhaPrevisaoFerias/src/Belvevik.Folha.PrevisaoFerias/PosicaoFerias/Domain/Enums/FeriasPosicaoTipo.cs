@@ -10,6 +10,9 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Enums
         [Description("À Vencer")]
         AVencer = 1,
 
+        [Description("Origem")]
+        Origem = 2,
+
         [Description("Todos")]
         Todos = 99
     }

@@ -6,6 +6,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Extensions.Enums
     {
         [Description("FeriasNormal")]
         FeriasNormal = 0,
+        Normal = FeriasNormal,
 
         [Description("FeriasColetivas")]
         FeriasColetivas = 1

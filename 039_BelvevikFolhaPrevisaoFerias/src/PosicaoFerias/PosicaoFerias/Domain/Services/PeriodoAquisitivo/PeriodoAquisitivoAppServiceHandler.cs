@@ -27,12 +27,14 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Services.PeriodoAqu
             }
 
             var result = _periodoCompletoAppServiceHandler.RetornarPeriodoCompleto(diretorioDirG, diretorioTamplate, usuarioGap, empresa, funcionario, parameter).ToList();
+            var pendente = parameter.FeriasTipo == Enums.FeriasPosicaoTipo.Origem;
             foreach (var item in result)
             {
+                pendente = MarcarPendente(item, pendente);
                 yield return item;
             }
 
-            if (parameter.FeriasTipo != TipoFerias.Normal)
+            if (parameter.FeriasTipo != Enums.FeriasPosicaoTipo.Vencido)
             {
                 var periodoInicio = _periodoCompletoAppServiceHandler.PeriodoInicio;
                 var periodoFim = _periodoCompletoAppServiceHandler.PeriodoFim;
@@ -40,9 +42,19 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Services.PeriodoAqu
                 var result2 = _periodoProporcionalAppServiceHandler.RetornarPeriodoProporcional(diretorioDirG, diretorioTamplate, usuarioGap, periodoInicio, periodoFim, empresa, funcionario, parameter);
                 foreach (var item in result2)
                 {
+                    pendente = MarcarPendente(item, pendente);
                     yield return item;
                 }
             }
+        }
+
+        // Origem: the oldest period with a balance still to be granted is the pending one.
+        private static bool MarcarPendente(FeriasPosicaoViewModel item, bool marcar)
+        {
+            if (!marcar || item.Saldo <= 0 || item.Situacao >= SituacaoFerias.Pendente)
+                return marcar;
+            item.Situacao = SituacaoFerias.Pendente;
+            return false;
         }
     }
 }

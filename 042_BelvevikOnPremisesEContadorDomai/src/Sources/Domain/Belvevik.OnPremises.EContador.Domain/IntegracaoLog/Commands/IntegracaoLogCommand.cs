@@ -6,7 +6,7 @@ namespace Belvevik.OnPremises.EContador.Domain.IntegracaoLog.Commands
     public class IntegracaoLogCommand : Command<LogIntegracao>
     {
         public IntegracaoLogCommand(int idComandoIntegracao, int? idUsuario, int? idEmpresa, int? idProemp,
-            string mensagem, int? idDocumento, int? idContrato, int? idFuncionario, int? idPrevisaoFerias, int? idFerias, int? idEventos)
+            string mensagem, int? idDocumento, int? idContrato, int? idFuncionario, int? idPrevisaoFerias = null, int? idFerias = null, int? idEventos = null)
             : base(new LogIntegracao
             {
                 IntegracaoComandoId = idComandoIntegracao,

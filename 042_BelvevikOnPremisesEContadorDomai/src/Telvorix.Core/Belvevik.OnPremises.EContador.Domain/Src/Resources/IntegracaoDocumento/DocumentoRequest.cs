@@ -5,7 +5,6 @@ namespace Belvevik.OnPremises.EContador.Domain.Resources.IntegracaoDocumento
     using Belvevik.OnPremises.EContador.Domain.Contracts.Resources.IntegracaoDocumento;
     using Belvevik.OnPremises.EContador.Domain.Contracts.Resources.Utilidades;
     using Belvevik.OnPremises.EContador.Domain.Contracts.ViewModel.Documentos;
-    using Belvevik.OnPremises.EContador.Domain.Enums;
 
     /// <summary>
     /// Camada que define as propriedades que serao usadas para fazer a interface entre as propriedades do Belvevik RM e API do EContador.

@@ -4,7 +4,6 @@ namespace Belvevik.OnPremises.EContador.Domain.Resources.IntegracaoEmpresa
     using Belvevik.OnPremises.EContador.Domain.Contracts.Entities;
     using Belvevik.OnPremises.EContador.Domain.Contracts.Resources.IntegracaoEmpresa;
     using Belvevik.OnPremises.EContador.Domain.Contracts.ViewModel;
-    using Belvevik.OnPremises.EContador.Domain.Enums;
 
     /// <summary>
     /// Camada que define as propriedades que serao usadas para fazer a interface entre as propriedades do Belvevik RM e API do ContadorVirtual.

@@ -1,0 +1,57 @@
+using Telvorix.Core.Data.BtrieveClient;
+using Telvorix.Core.Data.BtrieveClient.Config;
+using Telvorix.Core.Data.BtrieveClient.Interfaces;
+using Belvevik.Folha.Afastamento.Domain.Entities.Repositories;
+using Belvevik.Folha.Afastamento.Domain.Errors;
+using Belvevik.Folha.Afastamento.Infra.Data.Interfaces.Repositories;
+using System;
+using System.Linq;
+
+namespace Belvevik.Folha.Afastamento.Infra.Data.Implementations.Repositories
+{
+    public class GpsProOcorrenciasRepository : IGpsProOcorrenciasRepository
+    {
+        public string DiretorioGps { get; set; }
+        public string DiretorioTemplate { get; set; }
+
+        private readonly IContextManager _contextManager;
+        private readonly INotificacaoErrosService _notificacaoErrosService;
+
+        public GpsProOcorrenciasRepository(IContextManager contextManager, INotificacaoErrosService notificacaoErrosService)
+        {
+            _contextManager = contextManager;
+            _notificacaoErrosService = notificacaoErrosService;
+        }
+
+        public GpsProOcorrenciasViewModel GetModel()
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(DiretorioGps) || string.IsNullOrEmpty(DiretorioTemplate))
+                {
+                    throw new ArgumentException(MensagensRC.ParametrosInvalidos);
+                }
+
+                var options = new BtrOptions
+                {
+                    FileName = "GPSPROCORRENCIAS.BTR",
+                    Path = DiretorioGps,
+                    PathConfig = DiretorioTemplate,
+                    Template = "GPSPROCORRENCIAS.DIR"
+                };
+
+                return BtrManager.Initialize(options, _contextManager)
+                        .CreateIfNotExists()
+                        .Select<GpsProOcorrenciasViewModel>()
+                        .GetAsync()
+                        .FirstOrDefault();
+            }
+            catch (Exception ex)
+            {
+                _notificacaoErrosService.Adicionar(this.GetType().Name + "-Get()", ex.Message);
+
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Belvevik.OnPremises.EContador.Application.Contracts.AppServices
+{
+    public interface IIntegracaoFeriasAppService : ISenderAppService
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telvorix.Integra.Local.Application.Interfaces.Infra
+{
+    public interface IDatabaseEventListernerAppService
+        : IEventListenerAppService
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using FluentValidation.Results;
+using Telvorix.Core.Domain.Messages;
+using Telvorix.Integra.Local.Domain.Contracts.Model;
+
+namespace Telvorix.Integra.Local.Domain.Message.Command
+{
+    public class MessagePluginEnqueueCommand : Command<MessagePluginEnqueueModel>
+    {
+        public MessagePluginEnqueueCommand(MessagePluginEnqueueModel entity) : base(entity)
+        {
+        }
+
+        public override bool IsValid() => Validate(new ValidationResult());
+    }
+}

@@ -1,0 +1,6 @@
+namespace Telvorix.Integra.Local.Domain.Message.Command
+{
+    public class MessagePluginMemoryPoolsCleanerCommand : MessageCommand
+    {
+    }
+}

@@ -1,0 +1,85 @@
+using Belvevik.Folha.Afastamento.Application.Implementations;
+using Belvevik.Folha.Afastamento.Domain.Entities.Patronal;
+using Belvevik.Folha.Afastamento.Domain.Entities.PerdaFerias;
+using System;
+using System.Linq;
+using Xunit;
+using static Belvevik.Folha.Tests.PosicaoFeriasTests;
+
+namespace Belvevik.Folha.Tests
+{
+    public class AfastamentoTests
+    {
+        // auxílio-doença (código 15) de 01/04 a 30/06/2021 prorrogado (ocorrência vinculada) até 17/10/2021: 200 dias
+        private static Gps AfastamentoProrrogado() => Empresa()
+            .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR",
+                new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20210401", OcorrenciaFim = "20210630" },
+                new Func04 { NumeroIdentificacao = "2", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20210701", OcorrenciaFim = "20211017" })
+            .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR",
+                new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func },
+                new Func04Compl { NumeroIdentificacao = "2", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaAnterior = "1" });
+
+        [Fact]
+        public void Afastamento_prorrogado_pago_pelo_inss_por_mais_de_180_dias_perde_o_periodo_aquisitivo()
+        {
+            using (var gps = AfastamentoProrrogado())
+            {
+                var (erros, informacao) = new AfastamentoAppService().PerdaFerias(new PerdaFeriasParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
+                    EmpresaCodigo = Emp, FuncionarioCodigo = Func, PeriodoInicial = new DateTime(2021, 3, 10), PeriodoFinal = new DateTime(2022, 3, 9) });
+
+                Assert.Empty(erros);
+                Assert.Equal(185, informacao.TotalDiasAfastamendoPeriodo);
+                Assert.True(informacao.PerdeuPeriodoFerias);
+            }
+        }
+
+        [Fact]
+        public void Historico_do_prontuario_traz_a_ocorrencia_e_a_prorrogacao()
+        {
+            using (var gps = AfastamentoProrrogado())
+            {
+                var (_, prontuario) = new AfastamentoAppService().Historico(gps.Proemp, gps.BelvevikWin, "1");
+
+                Assert.Equal(new[] { "1", "2" }, prontuario.Select(s => s.OcorrenciaId));
+                Assert.Equal(new DateTime(2021, 10, 17), prontuario.Last().Datafim);
+            }
+        }
+
+        [Fact]
+        public void Dias_do_atestado_no_mes_para_a_patronal()
+        {
+            // 01..05/06/2023 (quinta a segunda, um domingo); feriado nacional em 08/06, fora do afastamento
+            using (var gps = Empresa()
+                .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR", new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func,
+                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20230601", OcorrenciaFim = "20230605" })
+                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, InssBeneficioConcedido = "0" })
+                .Gravar("TRI", "CALE2023.BTR", "CALEAAAA.DIR", new Calendario { Mes = "6", DiaMes = "8" }))
+            {
+                var (erros, patronal) = new AfastamentoAppService().RetornarQtdDiasMes(new PatronalParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
+                    EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = "202306", CompetenciaFinal = "202306" });
+
+                Assert.Equal(5, patronal.TotalDiasAfastamentoMes);
+                Assert.Equal(5, patronal.TotalDiasPagarAtest);
+                Assert.Equal(4, patronal.DiasUteisAfastado);
+                Assert.Equal(1, patronal.DiasNaoUteisAfastado);
+            }
+        }
+
+        [Fact]
+        public void Avos_de_decimo_perdidos_nos_meses_pagos_pelo_inss()
+        {
+            // 01/04 a 30/09/2021: abril tem 15 dias pagos pela empresa; maio a setembro, pelo INSS
+            using (var gps = Empresa()
+                .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR", new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func,
+                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20210401", OcorrenciaFim = "20210930" })
+                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func }))
+            {
+                var (_, informacao) = new AfastamentoAppService().AvosDecimoPerdido(new PatronalParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
+                    EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = "202101", CompetenciaFinal = "202112" });
+
+                Assert.Equal(5, informacao.AvosDoenca);
+                Assert.Equal(0, informacao.AvosAcidenteTrabalho);
+            }
+        }
+    }
+}
