@@ -83,8 +83,8 @@ namespace Belvevik.OnPremises.EContador.Infra.CrossCutting.IoC.Extensions
                 .Register<IPosicaoFeriasService, PosicaoFeriasService>()
                 .Register<IValidatorAutomacao, ValidatorAutomacao>()
                 .Register<IGravarArquivoDeLog, GravarArquivoDeLog>()
-                .Register<IValidator<IntegracaoNotificacaoDeRescisao>, NotificacaoDeRescisaoValidation>()
-                .Register<IValidator<IntegracaoFerias>, IntegracaoFeriasValidator>()
+                .Register<FluentValidation.IValidator<IntegracaoNotificacaoDeRescisao>, NotificacaoDeRescisaoValidation>()
+                .Register<FluentValidation.IValidator<IntegracaoFerias>, IntegracaoFeriasValidator>()
                 .Register<IFeriasRequest, FeriasRequest>()
                 .Register<IEventoRequest, EventoRequest>();
         }

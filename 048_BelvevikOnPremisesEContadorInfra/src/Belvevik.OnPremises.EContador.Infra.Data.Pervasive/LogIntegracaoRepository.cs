@@ -33,6 +33,14 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.Pervasive
             return true;
         }
 
+        public LogIntegracao GetByProempAndCodigoId(int id)
+        {
+            return System.Linq.Enumerable.FirstOrDefault(_contextManager.Make
+                .AddParameter("p0", id, System.Data.DbType.Int32)
+                .Include<LogIntegracao>()
+                .Read("SELECT * FROM belvevikecont.integracaoLog WHERE IntegracaoLogId = ?"));
+        }
+
         /// <inheritdoc />
         public int Add(LogIntegracao entity)
         {

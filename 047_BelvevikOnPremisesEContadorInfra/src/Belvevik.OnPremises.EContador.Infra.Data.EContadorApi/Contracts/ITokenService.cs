@@ -2,7 +2,7 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.EContadorApi.Contracts
 {
     public interface ITokenService
     {
-        (string token, string crmTenant) GetToken(string codigoCrm, string cnpj);
+        (string tokenContas, string tokenTennatCliente) GetToken(string codigoCrm, string cnpj);
         void Clear(string message);
     }
 }

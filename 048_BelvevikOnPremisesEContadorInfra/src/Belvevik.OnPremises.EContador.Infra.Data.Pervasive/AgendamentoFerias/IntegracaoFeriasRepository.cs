@@ -1,7 +1,5 @@
 using Belvevik.OnPremises.EContador.Domain.Contracts.Entities.AgendamentoFerias;
-using Belvevik.OnPremises.EContador.Domain.Contracts.Entities.Assinantes;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Enums;
-using Belvevik.OnPremises.EContador.Domain.Contracts.Filters;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Loggers;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Repositories.AgendamentoFerias;
 using Belvevik.OnPremises.EContador.Infra.Data.Pervasive.Helper;

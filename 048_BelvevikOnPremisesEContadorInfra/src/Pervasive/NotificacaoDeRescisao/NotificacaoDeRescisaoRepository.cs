@@ -51,7 +51,7 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.Pervasive.NotificacaoDeRescis
                 SolicitacaoData = notificacao.Solicitacao,
                 Simulacao = notificacao.Simulacao,
                 TipoDesligamento = notificacao.TipoDesligamentoId,
-                StatusNotificacao = StatusIntegracao.NotificacaoEnviada,
+                StatusNotificacao = (int)StatusIntegracao.NotificacaoEnviada,
             };
         }
 
