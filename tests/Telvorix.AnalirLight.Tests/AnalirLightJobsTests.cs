@@ -102,7 +102,7 @@ namespace Telvorix.AnalirLight.Tests
 
                 Get<IEventBus>().Publish(new NotifyUserContextRefreshEvent());
                 var clock = Stopwatch.StartNew();
-                while (History("99988877766").Status != MessageResources.msgSyncFailed && clock.Elapsed.TotalSeconds < 20)
+                while ((History("99988877766").Status != MessageResources.msgSyncFailed || _trayErrors == 0) && clock.Elapsed.TotalSeconds < 20)
                     Thread.Sleep(200);
             }
             finally
