@@ -1,5 +1,5 @@
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Entities;
 using Belvevik.OnPremises.EContador.Domain.Contracts.Repositories;
 using Telvorix.Core.Application.Interfaces;
@@ -26,7 +26,11 @@ namespace Belvevik.OnPremises.EContador.Infra.Tests
 
             unitOfWork.BeginTransaction();
             Assert.Equal(1, log.Add(new LogIntegracao { Mensagem = "desfeito" }));
-            Task.Run(() => Assert.Equal(2, log.Add(new LogIntegracao { Mensagem = "de outra thread" }))).Wait();
+            var otherId = 0;
+            var other = new Thread(() => otherId = log.Add(new LogIntegracao { Mensagem = "de outra thread" }));
+            other.Start();
+            other.Join();
+            Assert.Equal(2, otherId);
             unitOfWork.RollBack();
             unitOfWork.RollBack();
 
