@@ -25,12 +25,16 @@ echo "listen_addresses = '127.0.0.1'" > /etc/postgresql/15/pervasive/conf.d/perv
 pg_lsclusters -h | grep -q '^15 *pervasive .*online' || pg_ctlcluster 15 pervasive start
 psql_() { runuser -u postgres -- psql -p 5439 -v ON_ERROR_STOP=1 -qAt "$@"; }
 for i in $(seq 30); do psql_ -c 'select 1' >/dev/null 2>&1 && break; sleep 1; done
-[ "$(psql_ -c "select 1 from pg_roles where rolname='belvevikecont'")" = 1 ] ||
-  psql_ -c "create role belvevikecont login password 'belvevikecont'"
-[ "$(psql_ -c "select 1 from pg_database where datname='belvevikecont'")" = 1 ] ||
-  psql_ -c "create database belvevikecont owner belvevikecont"
-runuser -u postgres -- psql -p 5439 -v ON_ERROR_STOP=1 -q -d belvevikecont -c "set role belvevikecont" -f schema.sql >/dev/null 2>&1 ||
-  PGPASSWORD=belvevikecont psql -h 127.0.0.1 -p 5439 -U belvevikecont -d belvevikecont -v ON_ERROR_STOP=1 -q -f schema.sql
+# belvevikecont for the programs and the Infra tests; econtadorsender for the Sender tests, which run beside them
+for db in belvevikecont econtadorsender; do
+[ "$(psql_ -c "select 1 from pg_roles where rolname='$db'")" = 1 ] ||
+  psql_ -c "create role $db login password '$db'"
+[ "$(psql_ -c "select 1 from pg_database where datname='$db'")" = 1 ] ||
+  psql_ -c "create database $db owner $db"
+runuser -u postgres -- psql -p 5439 -v ON_ERROR_STOP=1 -q -d $db -c "set role $db" -f schema.sql >/dev/null 2>&1 ||
+  PGPASSWORD=$db psql -h 127.0.0.1 -p 5439 -U $db -d $db -v ON_ERROR_STOP=1 -q -f schema.sql
+psql_ -c "alter role $db set search_path = belvevikecont, public"
+done
 
 if ! (exec 3<>/dev/tcp/127.0.0.1/5432) 2>/dev/null; then
   nohup python3 front.py 5432 >/tmp/pervasive-front.log 2>&1 &
