@@ -36,6 +36,7 @@ namespace Telvorix.Integra.Local.Receiver
         /// Indica se a funcionalidade de requisição de trabalho no primeiro banco CouchDb que responder com trabalho disponível deve ser ativada. True por padrão.
         /// </summary>
         public bool PullingEnabled { get; set; } = ConfigurationManagerHelper.Initialize("PullingEnabled", PullingEnabledDefault);
+        public bool CouchdbServiceMonitorEnabled { get; set; } = ConfigurationManagerHelper.Initialize("CouchdbServiceMonitorEnabled", true);
 
         #region App Settings para AppDomain.MonitoringIsEnabled = true
 

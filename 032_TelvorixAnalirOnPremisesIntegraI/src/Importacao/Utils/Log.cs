@@ -17,6 +17,8 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Utils
         private static string PathLog =
             ConfigurationManager.AppSettings["LogApp"]; 
 
+        private static readonly object PathLogLock = new object();
+
         /// <summary>
         /// Cria o arquivo log
         /// </summary>
@@ -81,7 +83,8 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Utils
         {
             logCustom.AppendLine("\n-".PadRight(1000, '-'));
 
-            File.AppendAllText(Path.Combine(PathLog, $"{MethodBase.GetCurrentMethod().DeclaringType.Module.Name}_" +
+            lock (PathLogLock) // o host executa instâncias do plugin em paralelo no mesmo AppDomain
+                File.AppendAllText(Path.Combine(PathLog, $"{MethodBase.GetCurrentMethod().DeclaringType.Module.Name}_" +
                               $"{DateTime.Now.ToString("yyyy-MM-dd")}" +
                               ".logs"), logCustom.ToString());
         }

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Telvorix.Analir.OnPremises.Integra.Importacao.Model;
+using Telvorix.Integra.Local.Application.Contracts.ViewModel;
+using Telvorix.Integra.Local.Application.Interfaces.Message;
+using Telvorix.Integra.Local.Domain.Contracts.Model;
+using Xunit;
+
+namespace Telvorix.Integra.Local.Receiver.Tests
+{
+    /// <summary>Pull → plug-in → result, through the Receiver's agents as its Program wires them.</summary>
+    public class ReceiverTests : IClassFixture<ReceiverFixture>
+    {
+        private const string Status = "Telvorix.Analir.OnPremises.Integra.Status";
+        private const string Importacao = "Telvorix.Analir.OnPremises.Integra.Importacao";
+        private const string Secao = "classe/rendPJ/colecaoRendPJTitular";
+        private const string Cpf = "12345678909";
+        private static readonly XNamespace Ns = "http://www.receita.fazenda.gov.br/declaracao";
+        private static Guid _status, _missing, _import, _noDeclaration, _throws;
+        private readonly ReceiverFixture _receiver;
+
+        public ReceiverTests(ReceiverFixture receiver) => _receiver = receiver;
+
+        private static string Declaration(ReceiverFixture receiver) => Path.Combine(receiver.Root, "irpf", "IRPF2025", "aplicacao", "dados", Cpf, Cpf + "-0000000000.xml");
+
+        private static string Import(string cpf, string protocolo) => JsonConvert.SerializeObject(new IntegradorReceitaXmlModel
+        {
+            CpfContribuinte = cpf,
+            AnoExercicio = 2025,
+            NomeContribuinte = "MARIA DA SILVA",
+            NoRaizItem = { Secao },
+            Referencia = { [Secao] = new List<string> { "NIFontePagadora" } },
+            XmlItem = "<classe><rendPJ><colecaoRendPJTitular><item NIFontePagadora=\"11111111000191\" nomeFontePagadora=\"GRANDE EMPRESA SA\" " +
+                      "rendRecebidoPJ=\"50000,00\" contribuicaoPrevOficial=\"5000,00\" impostoRetidoFonte=\"7000,00\" /></colecaoRendPJTitular></rendPJ></classe>",
+            ProtocoloDocumento = protocolo
+        });
+
+        /// <summary>The posts of these tests, queued by the fixture before the Receiver's first pull.</summary>
+        internal static void QueuePosts(ReceiverFixture receiver)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Declaration(receiver)));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Declaracao.xml"), Declaration(receiver));
+
+            _status = receiver.Queue(Status, "status", "2025", "[{\"CpfContribuinte\":\"12345678909\",\"Status\":3,\"AnoExercicio\":2025},{\"CpfContribuinte\":\"98765432100\",\"Status\":1,\"AnoExercicio\":2025}]");
+            _missing = receiver.Queue("Telvorix.Analir.OnPremises.Integra.Inexistente", "inexistente", null, "{}");
+            _import = receiver.Queue(Importacao, "importacao", Cpf, Import(Cpf, "IRPF.2025.aaaaaaaa-0000-0000-0000-000000000001"));
+            _noDeclaration = receiver.Queue(Importacao, "importacao", "98765432100", Import("98765432100", "IRPF.2025.aaaaaaaa-0000-0000-0000-000000000002"));
+            _throws = receiver.Queue(Importacao, "importacao-erro", Cpf, Import(Cpf, "protocolo-sem-partes"));
+        }
+
+        [Fact]
+        public void StatusMessagesArePulledRunInThePluginDomainAndStoredWithTheirSuccessResult()
+        {
+            var message = _receiver.WaitResult(_status);
+
+            Assert.True(message.Result.Success, string.Join(" ", message.Result.Messages));
+            Assert.Equal(new[] { "Status salvo com sucesso." }, message.Result.Messages);
+            var dir = Path.Combine(_receiver.Root, "Belvevik.win", "dados", "retornostatus");
+            Assert.Equal(3, (int)JObject.Parse(File.ReadAllText(Path.Combine(dir, "12345678909.json")))["Status"]);
+            Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(Path.Combine(dir, "98765432100.json")))["Status"]);
+        }
+
+        [Fact]
+        public void MessageForAPluginThatIsNotInstalledGetsARetryableNotFoundResult()
+        {
+            var message = _receiver.WaitResult(_missing);
+
+            Assert.False(message.Result.Success);
+            Assert.True(message.Result.CanRetry);
+            Assert.Equal(new[] { "Plugin não encontrado (Telvorix.Analir.OnPremises.Integra.Inexistente)." }, message.Result.Messages);
+        }
+
+        [Fact]
+        public void ImportMergesTheSectionIntoTheDeclarationWhileACpfWithoutDeclarationGivesTheErrorResult()
+        {
+            var message = _receiver.WaitResult(_import);
+
+            Assert.True(message.Result.Success, string.Join(" ", message.Result.Messages));
+            var titular = XElement.Load(Declaration(_receiver)).Descendants(Ns + "colecaoRendPJTitular").Single();
+            Assert.Equal("59000,00", titular.Attribute("totaisRendRecebidoPJ").Value);
+            Assert.True(File.Exists(Path.ChangeExtension(Declaration(_receiver), ".bkp")));
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.ChangeExtension(Declaration(_receiver), ".conf")), 30000));
+
+            Assert.Equal(new[] { "Importado com sucesso." }, message.Result.Messages);
+
+            var noDeclaration = _receiver.WaitResult(_noDeclaration);
+            Assert.False(noDeclaration.Result.Success);
+            Assert.Equal(new[] { "Erro na integração" }, noDeclaration.Result.Messages);
+        }
+
+        [Fact]
+        public void APluginThatThrowsGivesAFailedResultThatIsRunAgainOnRetry()
+        {
+            var message = _receiver.WaitResult(_throws);
+            Assert.False(message.Result.Success);
+            Assert.StartsWith("Falha ao executar o plugin " + Importacao, message.Result.Messages.Single());
+
+            _receiver.Get<IMessageRetryAppService>().Retry(new MessageRetryVM { Ids = new[] { _throws } });
+
+            var retried = _receiver.WaitResult(_throws, tryNumber: 1);
+            Assert.False(retried.Result.Success);
+            Assert.True(retried.Result.DateTime > message.Result.DateTime);
+        }
+    }
+}
