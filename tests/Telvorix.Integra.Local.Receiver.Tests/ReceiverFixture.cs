@@ -23,7 +23,7 @@ namespace Telvorix.Integra.Local.Receiver.Tests
     /// <summary>
     /// The Receiver as its Program wires it (test App.config), started as its service starts, after a sign-in, with the
     /// Status and Importacao plug-ins deployed into its PluginDir and the posts of the tests (<see cref="ReceiverTests"/>)
-    /// queued at the IntegraWeb stand-in (127.0.0.1:5181) before its first pull. Its CouchDB is a stubs/couchdb started on 127.0.0.1:5985 for
+    /// queued at the IntegraWeb stand-in (127.0.0.1:5181) before its first pull. Its CouchDB is a stubs/couchdb started on 127.0.0.1:5986 for
     /// these tests alone, so that the sign-in and the queues of the other Integra tests don't meet its own.
     /// </summary>
     public sealed class ReceiverFixture : IDisposable
@@ -41,8 +41,8 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             if (Directory.Exists(Root)) Directory.Delete(Root, true);
             var repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "stubs", "couchdb", "server.js"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-            _couch = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(repo, "stubs", "couchdb", "server.js")}\" 5985") { UseShellExecute = false });
-            Assert.True(SpinWait.SpinUntil(() => Answers("http://127.0.0.1:5985/"), 30000), "CouchDB stand-in on 5985");
+            _couch = Process.Start(new ProcessStartInfo("node", $"\"{Path.Combine(repo, "stubs", "couchdb", "server.js")}\" 5986") { UseShellExecute = false });
+            Assert.True(SpinWait.SpinUntil(() => Answers("http://127.0.0.1:5986/"), 30000), "CouchDB stand-in on 5986");
             _web.Start(Web);
 
             foreach (var plugin in new[] { "Telvorix.Analir.OnPremises.Integra.Status", "Telvorix.Analir.OnPremises.Integra.Importacao" })
