@@ -14,6 +14,7 @@ namespace Telvorix.Integra.Local.Infra
 
         public static void Initialize()
         {
+            // o guid da sessão é criado na carga do tipo, que esta chamada garante antes do primeiro uso
         }
 
         public static bool IsCurrentSession(Guid guid) => guid == _sessionGuid;

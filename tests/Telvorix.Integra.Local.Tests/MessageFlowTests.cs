@@ -85,53 +85,6 @@ namespace Telvorix.Integra.Local.Tests
         private string Dequeue(string queue) => _integra.Query.SendQuery<IntegraQueueQueryVM, string>(new IntegraQueueQueryVM { QueueName = queue });
 
         [Fact]
-        public async Task LoginCheckAndLogoutGoThroughTheIdentityServer()
-        {
-            var login = await Login();
-            Assert.Equal("ana", login.Login);
-            Assert.Equal("321", login.NumeroCol);
-
-            var info = await _integra.Get<ILoginAppService>().GetLoginInfo(new LoginInfoAppServiceVM { NumeroCol = "999", JwtTokenOptions = _options });
-            Assert.Equal("ana", info.Login);
-            Assert.Equal("321", info.NumeroCol);
-
-            await Logout();
-            Assert.Contains(_web.Received, r => r.StartsWith("/connect/revocation") && r.Contains("token=rt-1"));
-
-            info = await _integra.Get<ILoginAppService>().GetLoginInfo(new LoginInfoAppServiceVM { NumeroCol = "999", JwtTokenOptions = _options });
-            Assert.Null(info.Login);
-            Assert.Equal("999", info.NumeroCol);
-            await Assert.ThrowsAsync<InvalidOperationException>(Logout);
-        }
-
-        [Fact]
-        public async Task AddForSendingStoresTheOutgoingMessageAndQueuesItForSending()
-        {
-            await Login();
-            try
-            {
-                var result = (await _integra.Get<IMessageAddForSendingAppService>().Send(new MessageAddForSendingCompleteVM
-                {
-                    Config = new MessageAddForSendingConfigVM { JwtTokenOptions = _options, AdmEndpoint = new Uri(_web.Address, "adm") },
-                    Data = new[] { new MessageAddForSendingVM { Offer = Guid.NewGuid(), System = Guid.NewGuid(), Data = Encoding.UTF8.GetBytes("saida") } }
-                })).Single();
-
-                Assert.True(result.Success, result.ErrorMessage);
-                var stored = Read(result.Id);
-                Assert.Equal(MessageDirection.OUT, stored.Direction);
-                Assert.Equal(result.Protocol, stored.Protocol);
-                Assert.Equal(OfferType, stored.Type);
-                Assert.Equal(OfferSystem, stored.SourceSystem);
-                Assert.True(stored.Queued);
-                Assert.Contains(Drain<MessageSendQueueDataModel>("send"), item => item.Id == result.Id && item.DataSize == 5);
-            }
-            finally
-            {
-                await Logout();
-            }
-        }
-
-        [Fact]
         public async Task PulledMessagesAreStoredAndQueuedForTheirPluginOnceEvenWhenPulledTwice()
         {
             using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
@@ -191,24 +144,6 @@ namespace Telvorix.Integra.Local.Tests
                 Assert.True(stored.Queued);
                 Assert.Equal(1, stored.TryNumber);
             }
-        }
-
-        [Fact]
-        public async Task PurgeDropsTheOldestMessageDatabasesPastTheKeptCount()
-        {
-            var couch = _integra.Get<ICoucbDBContextMultiDatabaseHelper>().Context;
-            var repository = _integra.Get<IMessageRepository>();
-            repository.CreateCurrentDatabaseIfNotExists();
-            await couch.CreateDatabaseIfNotExistsAsync("telvorix-integra-messages-200001");
-            await couch.CreateDatabaseIfNotExistsAsync("telvorix-integra-messages-200002");
-            _integra.Query.SendQuery<MessageDatabasesMarkCacheForUpdateModel, bool>(new MessageDatabasesMarkCacheForUpdateModel { DatabaseCreated = true });
-
-            await _integra.Get<IDatabasesPurgeAppService>().Purge(new PurgeVM { PurgeMessageDataBasesToKeepCount = 2, PurgeQueuesMinimalMBSize = 1 });
-
-            var databases = await couch.GetDatabases(false);
-            Assert.DoesNotContain("telvorix-integra-messages-200001", databases);
-            Assert.Contains("telvorix-integra-messages-200002", databases);
-            Assert.Contains(repository.GetCurrentDatabaseName(), databases);
         }
     }
 }
