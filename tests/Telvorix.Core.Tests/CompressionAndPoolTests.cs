@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Telvorix.Core.Data.Compression;
 using Telvorix.Core.Data.Compression.Contracts;
 using Telvorix.Integra.Local.Infra.Pool;
@@ -53,6 +54,18 @@ namespace Telvorix.Core.Tests
             Assert.True(first.Disposed);
             Assert.False(second.Disposed);
             Assert.Equal(new[] { second }, pool.ToArray());
+        }
+
+        [Fact]
+        public void PoolCountsHoldWhenThreadsGetAndPutAtOnce()
+        {
+            var pool = new ObjectPool<Instance>(() => new Instance());
+
+            var threads = Enumerable.Range(0, 4).Select(_ => new Thread(() => { for (var i = 0; i < 100000; i++) pool.PutObject(pool.GetObject()); })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+
+            Assert.Equal(pool.ToArray().Count(), pool.Count);
         }
     }
 }

@@ -3,13 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telvorix.Analir.OnPremises.Integra.Importacao.Model;
+using Telvorix.Core.Domain.Messages;
 using Telvorix.Integra.Local.Application.Contracts.ViewModel;
 using Telvorix.Integra.Local.Application.Interfaces.Message;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
+using Telvorix.Integra.Local.Domain.Contracts.Repository;
+using Telvorix.Integra.Local.Domain.Message.Command;
 using Xunit;
 
 namespace Telvorix.Integra.Local.Receiver.Tests
@@ -106,6 +110,25 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             var retried = _receiver.WaitResult(_throws, tryNumber: 1);
             Assert.False(retried.Result.Success);
             Assert.True(retried.Result.DateTime > message.Result.DateTime);
+        }
+
+        [Fact]
+        public async Task StuckRecoveryQueuesAgainTheBatchAKilledReceiverLeftAndThePluginRunsIt()
+        {
+            // what a Receiver killed in the middle of a batch leaves: the message stored and dequeued, without result,
+            // and the batch's temp file tagged with that run's session
+            var message = new MessageModel
+            {
+                Direction = MessageDirection.IN, Database = _receiver.Get<IMessageRepository>().CreateCurrentDatabaseIfNotExists(), Protocol = Guid.NewGuid(),
+                Plugin = Status, PluginQueue = "status", Grouper = "parado", Data = System.Text.Encoding.UTF8.GetBytes("[{\"CpfContribuinte\":\"11122233396\",\"Status\":2,\"AnoExercicio\":2025}]")
+            };
+            await _receiver.Get<IBusHandler>().SendCommand(new MessageAddCommand(message));
+            _receiver.Get<IMessageTempRepository>().CreateForBatchIds(new MessageTempBatchModel { Database = message.Database, MessageIds = new[] { message.Id }, GuidCurrentSession = Guid.NewGuid() });
+
+            _receiver.Get<IMessageStuckRecoveryAppService>().Execute(CancellationToken.None);
+
+            var recovered = _receiver.WaitResult(message.Id);
+            Assert.True(recovered.Result.Success, string.Join(" ", recovered.Result.Messages));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Telvorix.Integra.Local.Infra.Pool
 {
@@ -35,7 +36,7 @@ namespace Telvorix.Integra.Local.Infra.Pool
                 }
             }
             var obj = _objects.TryTake(out var result) ? result : _objectGenerator();
-            _inUseCount++;
+            Interlocked.Increment(ref _inUseCount);
             return obj;
         }
 
@@ -49,7 +50,7 @@ namespace Telvorix.Integra.Local.Infra.Pool
             }
 
             _objects.Add(item);
-            _inUseCount--;
+            Interlocked.Decrement(ref _inUseCount);
         }
 
         public IEnumerable<T> ToArray()
@@ -59,7 +60,7 @@ namespace Telvorix.Integra.Local.Infra.Pool
 
         public void NotifyObjectDiscarded()
         {
-            _inUseCount--;
+            Interlocked.Decrement(ref _inUseCount);
         }
 
         public void Clean(Func<T, bool> predicate)
