@@ -72,7 +72,7 @@ namespace EContadorWeb
             }
             catch (Exception ex)
             {
-                reply = Answer(500, ex.Message);
+                reply = Answer(500, ex.Message, request.Url.AbsolutePath);
             }
             var response = context.Response;
             byte[] content = Encoding.UTF8.GetBytes(reply.Item2);
@@ -86,6 +86,7 @@ namespace EContadorWeb
         private Tuple<int, string> Route(string method, string path, System.Collections.Specialized.NameValueCollection headers, string body)
         {
             bool Is(string end) => path.EndsWith("/" + end, StringComparison.OrdinalIgnoreCase);
+            Tuple<int, string> Answer(int status, string message) => EContadorWebServer.Answer(status, message, path);
             string bearer = (headers["Authorization"] ?? "").Replace("Bearer ", "");
 
             if (Is("_stub/received")) return Tuple.Create(200, new JArray(_received).ToString());
@@ -178,7 +179,12 @@ namespace EContadorWeb
             return Answer(200, null);
         }
 
-        private static Tuple<int, string> Answer(int status, string message) =>
-            Tuple.Create(status, (message == null ? new JObject() : new JObject { ["message"] = message }).ToString());
+        // A refusal (status >= 400) has the eContador API's error body, which 043's Api*Response models read.
+        private static Tuple<int, string> Answer(int status, string message, string path) =>
+            Tuple.Create(status, (message == null ? new JObject() : status < 400 ? new JObject { ["message"] = message } : new JObject
+            {
+                ["timestamp"] = DateTime.Now.ToString("o"), ["status"] = status,
+                ["error"] = new System.Net.Http.HttpResponseMessage((HttpStatusCode) status).ReasonPhrase, ["message"] = message, ["path"] = path
+            }).ToString());
     }
 }
