@@ -48,31 +48,50 @@ namespace Belvevik.Folha.Tests
         [Fact]
         public void Dias_do_atestado_no_mes_para_a_patronal()
         {
-            // 01..05/06/2023 (quinta a segunda, um domingo); feriado nacional em 08/06, fora do afastamento
+            // 01..05/06/2023 (quinta a segunda, um domingo); feriado nacional em 08/06, fora do afastamento.
+            // Auxílio-doença de 01/02 a 31/03/2023 em três ocorrências vinculadas: um só afastamento, fora de junho.
             using (var gps = Empresa()
                 .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR", new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func,
-                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20230601", OcorrenciaFim = "20230605" })
-                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, InssBeneficioConcedido = "0" })
+                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20230601", OcorrenciaFim = "20230605" },
+                    new Func04 { NumeroIdentificacao = "101", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230201", OcorrenciaFim = "20230214" },
+                    new Func04 { NumeroIdentificacao = "102", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230215", OcorrenciaFim = "20230228" },
+                    new Func04 { NumeroIdentificacao = "103", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230301", OcorrenciaFim = "20230331" })
+                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, InssBeneficioConcedido = "0" },
+                    new Func04Compl { NumeroIdentificacao = "101", EmpresaCodigo = Emp, FuncionarioCodigo = Func },
+                    new Func04Compl { NumeroIdentificacao = "102", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaAnterior = "101" },
+                    new Func04Compl { NumeroIdentificacao = "103", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaAnterior = "102" })
                 .Gravar("TRI", "CALE2023.BTR", "CALEAAAA.DIR", new Calendario { Mes = "6", DiaMes = "8" }))
             {
-                var (erros, patronal) = new AfastamentoAppService().RetornarQtdDiasMes(new PatronalParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
-                    EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = "202306", CompetenciaFinal = "202306" });
+                PatronalInformacaoViewModel Mes(string competencia) => new AfastamentoAppService().RetornarQtdDiasMes(new PatronalParam { Proemp = gps.Proemp,
+                    BelvevikWin = gps.BelvevikWin, EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = competencia, CompetenciaFinal = competencia }).PatronalInformacao;
 
+                var patronal = Mes("202306");
                 Assert.Equal(5, patronal.TotalDiasAfastamentoMes);
                 Assert.Equal(5, patronal.TotalDiasPagarAtest);
                 Assert.Equal(4, patronal.DiasUteisAfastado);
                 Assert.Equal(1, patronal.DiasNaoUteisAfastado);
+
+                // fevereiro: 28 dias, dos quais a empresa paga 15 uma só vez; março: a prorrogação, 31 dias
+                var fevereiro = Mes("202302");
+                Assert.Equal(28, fevereiro.TotalDiasAfastamentoMes);
+                Assert.Equal(15, fevereiro.TotalDiasPagarPrev);
+                Assert.Equal(31, Mes("202303").TotalDiasAfastamentoMes);
             }
         }
 
         [Fact]
         public void Avos_de_decimo_perdidos_nos_meses_pagos_pelo_inss()
         {
-            // 01/04 a 30/09/2021: abril tem 15 dias pagos pela empresa; maio a setembro, pelo INSS
+            // 01/04 a 30/09/2021 em três ocorrências vinculadas (prorrogadas em 01/07 e 01/09), um só afastamento:
+            // abril tem 15 dias pagos pela empresa; maio a setembro, pelo INSS
             using (var gps = Empresa()
                 .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR", new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func,
-                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20210401", OcorrenciaFim = "20210930" })
-                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func }))
+                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20210401", OcorrenciaFim = "20210630" },
+                    new Func04 { NumeroIdentificacao = "2", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20210701", OcorrenciaFim = "20210831" },
+                    new Func04 { NumeroIdentificacao = "3", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20210901", OcorrenciaFim = "20210930" })
+                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func },
+                    new Func04Compl { NumeroIdentificacao = "2", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaAnterior = "1" },
+                    new Func04Compl { NumeroIdentificacao = "3", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaAnterior = "2" }))
             {
                 var (_, informacao) = new AfastamentoAppService().AvosDecimoPerdido(new PatronalParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
                     EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = "202101", CompetenciaFinal = "202112" });

@@ -42,11 +42,21 @@ namespace Belvevik.Folha.Afastamento.Infra.Data.Implementations.Repositories
             if (validas == null)
                 return null;
 
-            foreach (var ocorrencia in validas)
-                ocorrencia.AcidenteTrabalho = proOcorrencias.VerificarAcidenteTrabalho(ocorrencia.OcorrenciaCodigo.Trim());
+            //Uma vinculada é alcançada pela ocorrência que ela continua; cada ocorrência leva as anteriores e as seguintes até o fim do período.
+            var ocorrencias = validas.Where(w => !validas.Any(a => Id(a.NumeroIdentificacao) == Id(w.GpsFunc04Compl.OcorrenciaAnterior))).ToList();
+            foreach (var ocorrencia in ocorrencias)
+            {
+                var vinculadas = new List<GpsFunc04ViewModel>();
+                RetornarOcorrenciasAnteriores(ocorrencia.NumeroIdentificacao, ref vinculadas);
+                RetornarOcorrenciasVinculadas(dataInicio, dataFim, ocorrencia.NumeroIdentificacao, ref vinculadas);
+                ocorrencia.OcorrenciasVinculadas = vinculadas.OrderBy(o => o.OcorrenciaInicio.ConverterFormatoData().Date).ToList();
 
-            //Uma vinculada é alcançada pela ocorrência que ela continua.
-            return validas.Where(w => !validas.Any(a => Id(a.NumeroIdentificacao) == Id(w.GpsFunc04Compl.OcorrenciaAnterior))).ToList();
+                foreach (var item in vinculadas.Append(ocorrencia))
+                    item.AcidenteTrabalho = proOcorrencias.VerificarAcidenteTrabalho(item.OcorrenciaCodigo.Trim());
+            }
+
+            //Sem validar a data da ocorrência, basta que ela ou uma vinculada a ela toque o período.
+            return ocorrencias.Where(w => validarData || w.OcorrenciasVinculadas.Append(w).Any(a => OcorrenciaValida(a.OcorrenciaCodigo, dataInicio, dataFim, a.OcorrenciaInicio, a.OcorrenciaFim, true, proOcorrencias))).ToList();
         }
 
         public IEnumerable<GpsFunc04ViewModel> RetornarOcorrenciasVinculadas(string identificador)
