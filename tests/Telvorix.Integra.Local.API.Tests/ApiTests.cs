@@ -68,7 +68,7 @@ namespace Telvorix.Integra.Local.API.Tests
         }
 
         [Fact]
-        public async Task LoginClientSeesTheLoginUntilLogout()
+        public async Task LoginClientSeesTheLoginUntilLogoutAndASecondSignInIsRefused()
         {
             var parameters = await _api.Read<JObject>(await _api.Client.GetAsync("api/LoginParameters"));
             var crypt = new SymmetricCrypt();
@@ -78,6 +78,8 @@ namespace Telvorix.Integra.Local.API.Tests
             using (var client = new LoginFormHelper())
             {
                 await _api.Login("bia", "654");
+                var refused = await Assert.ThrowsAnyAsync<Exception>(() => _api.Login("ana", "321"));
+                Assert.StartsWith("500 ", refused.Message); // "Já existe um usuário logado." (the API gives no details)
                 var info = await client.GetInfoAsync(_api.ApiAddress);
                 Assert.Equal(("bia", "654"), (info.Login, info.NumeroCol));
 

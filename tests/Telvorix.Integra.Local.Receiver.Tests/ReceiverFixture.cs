@@ -16,6 +16,7 @@ using Telvorix.Integra.Local.Application.Contracts.ViewModel;
 using Telvorix.Integra.Local.Application.Interfaces.Login;
 using Telvorix.Integra.Local.CrossCutting.Security.Login;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
+using Telvorix.Integra.Local.Domain.Contracts.Repository;
 using Xunit;
 
 namespace Telvorix.Integra.Local.Receiver.Tests
@@ -34,6 +35,8 @@ namespace Telvorix.Integra.Local.Receiver.Tests
         private readonly Process _couch;
         private readonly IntegraWebServer _web = new IntegraWebServer();
         private readonly List<JObject> _posts = new List<JObject>();
+        private readonly JArray _queues = new JArray();
+        private string _token;
         private GuardianService _service;
 
         public ReceiverFixture()
@@ -62,9 +65,10 @@ namespace Telvorix.Integra.Local.Receiver.Tests
 
         public T Get<T>() where T : class => AppConfig.Instance.CoreInjector.GetService<T>();
 
-        /// <summary>Queues a post for this machine; returns its PostGuid (the message id).</summary>
-        public Guid Queue(string plugin, string queue, string grouper, string text)
+        /// <summary>Queues a post for this machine, its queue switched on or off at adm; returns its PostGuid (the message id).</summary>
+        public Guid Queue(string plugin, string queue, string grouper, string text, bool queueOn = true)
         {
+            _queues.Add(new JObject { ["PluginQueue"] = queue, ["ProcessarFila"] = queueOn });
             var post = new JObject
             {
                 ["PostGuid"] = Guid.NewGuid(), ["Protocolo"] = Guid.NewGuid(), ["SistemaOrigem"] = Guid.NewGuid(), ["TipoMensagem"] = Guid.NewGuid(),
@@ -76,8 +80,9 @@ namespace Telvorix.Integra.Local.Receiver.Tests
 
         private void Start()
         {
-            var token = (string)JObject.Parse(Send("connect/token", "grant_type=client_credentials&client_id=tests&client_secret=tests", null))["access_token"];
-            Send("adm/Oferta", new JObject { ["ofertaGuid"] = OfferReturn, ["sistemaGuid"] = Guid.NewGuid(), ["tipoMensagemGuid"] = Guid.NewGuid() }.ToString(), token);
+            _token = (string)JObject.Parse(Send("connect/token", "grant_type=client_credentials&client_id=tests&client_secret=tests", null))["access_token"];
+            Send("adm/Oferta", new JObject { ["ofertaGuid"] = OfferReturn, ["sistemaGuid"] = Guid.NewGuid(), ["tipoMensagemGuid"] = Guid.NewGuid() }.ToString(), _token);
+            Send("adm/queue", _queues.ToString(), _token);
             Send("_stub/download", new JObject { ["Posts"] = new JArray(_posts) }.ToString(), null);
 
             Program.Main(new string[0]); // builds the container; ServiceBase.Run returns at once outside mono-service
@@ -95,6 +100,14 @@ namespace Telvorix.Integra.Local.Receiver.Tests
 
             _service = Get<GuardianService>();
             _service.StartInteractive(new string[0]);
+        }
+
+        /// <summary>Switches a queue on at adm and flags the Receiver's cache of adm's switches for update.</summary>
+        public void SwitchOn(string queue)
+        {
+            foreach (var switched in _queues.Where(q => (string)q["PluginQueue"] == queue)) switched["ProcessarFila"] = true;
+            Send("adm/queue", _queues.ToString(), _token);
+            Get<IIntegraQueueConfigRepository>().FlagUpdateCache();
         }
 
         /// <summary>The stored message once it has a result (and at least the given try number).</summary>

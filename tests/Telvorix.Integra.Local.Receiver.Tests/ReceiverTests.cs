@@ -26,7 +26,7 @@ namespace Telvorix.Integra.Local.Receiver.Tests
         private const string Secao = "classe/rendPJ/colecaoRendPJTitular";
         private const string Cpf = "12345678909";
         private static readonly XNamespace Ns = "http://www.receita.fazenda.gov.br/declaracao";
-        private static Guid _status, _missing, _import, _noDeclaration, _throws;
+        private static Guid _status, _switchedOff, _missing, _import, _noDeclaration, _throws;
         private readonly ReceiverFixture _receiver;
 
         public ReceiverTests(ReceiverFixture receiver) => _receiver = receiver;
@@ -52,6 +52,7 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Declaracao.xml"), Declaration(receiver));
 
             _status = receiver.Queue(Status, "status", "2025", "[{\"CpfContribuinte\":\"12345678909\",\"Status\":3,\"AnoExercicio\":2025},{\"CpfContribuinte\":\"98765432100\",\"Status\":1,\"AnoExercicio\":2025}]");
+            _switchedOff = receiver.Queue(Status, "desligada", "2025", "[{\"CpfContribuinte\":\"11122233396\",\"Status\":4,\"AnoExercicio\":2025}]", queueOn: false);
             _missing = receiver.Queue("Telvorix.Analir.OnPremises.Integra.Inexistente", "inexistente", null, "{}");
             _import = receiver.Queue(Importacao, "importacao", Cpf, Import(Cpf, "IRPF.2025.aaaaaaaa-0000-0000-0000-000000000001"));
             _noDeclaration = receiver.Queue(Importacao, "importacao", "98765432100", Import("98765432100", "IRPF.2025.aaaaaaaa-0000-0000-0000-000000000002"));
@@ -68,6 +69,18 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             var dir = Path.Combine(_receiver.Root, "Belvevik.win", "dados", "retornostatus");
             Assert.Equal(3, (int)JObject.Parse(File.ReadAllText(Path.Combine(dir, "12345678909.json")))["Status"]);
             Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(Path.Combine(dir, "98765432100.json")))["Status"]);
+        }
+
+        [Fact]
+        public void AQueueThatAdmSwitchesOffWaitsUntilAdmSwitchesItOn()
+        {
+            _receiver.WaitResult(_status); // pulled with it, and run after the dequeuer has asked adm about both queues
+            Assert.Null(_receiver.Read(_switchedOff).Result);
+
+            _receiver.SwitchOn("desligada");
+
+            var message = _receiver.WaitResult(_switchedOff);
+            Assert.True(message.Result.Success, string.Join(" ", message.Result.Messages));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using Telvorix.Core.Domain.Interfaces.Queries;
 using Telvorix.Integra.Local.Infra;
 using Xunit;
 
@@ -9,7 +10,7 @@ namespace Telvorix.Integra.Local.Tests
         [Fact]
         public void ActiveQueuesAreServedInTurnAndAnEmptyOneLeavesTheRound()
         {
-            var balance = new IntegraQueueLoadBalance();
+            var balance = new IntegraQueueLoadBalance(new AllQueuesOn());
             Assert.Null(balance.NextQueue());
 
             balance.ActivateQueues(new[] { "plugin-a", "plugin-b" });
@@ -25,7 +26,7 @@ namespace Telvorix.Integra.Local.Tests
         [Fact]
         public void DeactivationWithAnOldTokenKeepsAQueueReactivatedSince()
         {
-            var balance = new IntegraQueueLoadBalance();
+            var balance = new IntegraQueueLoadBalance(new AllQueuesOn());
             balance.ActivateQueues(new[] { "plugin-a" });
             var taken = balance.NextQueue().Value;
 
@@ -37,5 +38,11 @@ namespace Telvorix.Integra.Local.Tests
             balance.DeactivateQueue(current.Key, current.Value);
             Assert.Null(balance.NextQueue());
         }
+    }
+
+    /// <summary>The adm queue switch, every queue on (the Receiver's tests run the real one against the adm stand-in).</summary>
+    internal class AllQueuesOn : IBusQueryHandler
+    {
+        public TResult SendQuery<TQuery, TResult>(TQuery query) => (TResult)(object)true;
     }
 }

@@ -12,7 +12,7 @@ using Telvorix.Integra.Local.Domain.Login.Command;
 namespace Telvorix.Integra.Local.Domain.Login.Handler
 {
     /// <summary>
-    /// Login pelo código de autorização que o formulário de login cifrou.
+    /// Login pelo código de autorização que o formulário de login cifrou; com um usuário já logado, o repositório o recusa.
     /// </summary>
     public class LoginHandler : CommandHandler<LoginInfoModel, LoginCommand>
     {
@@ -32,6 +32,7 @@ namespace Telvorix.Integra.Local.Domain.Login.Handler
                 throw new ArgumentNullException(nameof(message));
 
             var configured = message.Entity.JwtTokenOptions;
+            var signedIn = await _loginRepository.GetAsync().ConfigureAwait(false);
             var options = new JwtTokenOptions
             {
                 Address = configured.Address,
@@ -39,6 +40,7 @@ namespace Telvorix.Integra.Local.Domain.Login.Handler
                 ClientSecret = configured.ClientSecret,
                 Scope = configured.Scope,
                 RedirectUri = configured.RedirectUri,
+                RefreshToken = signedIn?.RefreshToken,
                 GrantType = JwtTokenGrantType.AuthorizationCode,
                 AuthorizationCode = _symmetricCrypt.Decrypt(message.Entity.EncryptedAuthorizationCode, LoginCryptKeys.AuthorizationCodeKey, LoginCryptKeys.AuthorizationCodeIV)
             };
