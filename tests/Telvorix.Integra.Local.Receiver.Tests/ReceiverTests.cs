@@ -52,7 +52,7 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Declaracao.xml"), Declaration(receiver));
 
             _status = receiver.Queue(Status, "status", "2025", "[{\"CpfContribuinte\":\"12345678909\",\"Status\":3,\"AnoExercicio\":2025},{\"CpfContribuinte\":\"98765432100\",\"Status\":1,\"AnoExercicio\":2025}]");
-            _switchedOff = receiver.Queue(Status, "desligada", "2025", "[{\"CpfContribuinte\":\"11122233396\",\"Status\":4,\"AnoExercicio\":2025}]", queueOn: false);
+            _switchedOff = receiver.Queue(Status, "desligada", "2025", "[{\"CpfContribuinte\":\"55566677788\",\"Status\":4,\"AnoExercicio\":2025}]", queueOn: false);
             _missing = receiver.Queue("Telvorix.Analir.OnPremises.Integra.Inexistente", "inexistente", null, "{}");
             _import = receiver.Queue(Importacao, "importacao", Cpf, Import(Cpf, "IRPF.2025.aaaaaaaa-0000-0000-0000-000000000001"));
             _noDeclaration = receiver.Queue(Importacao, "importacao", "98765432100", Import("98765432100", "IRPF.2025.aaaaaaaa-0000-0000-0000-000000000002"));
