@@ -49,13 +49,13 @@ namespace Belvevik.Folha.Tests
         public void Dias_do_atestado_no_mes_para_a_patronal()
         {
             // 01..05/06/2023 (quinta a segunda, um domingo); feriado nacional em 08/06, fora do afastamento.
-            // Auxílio-doença de 01/02 a 31/03/2023 em três ocorrências vinculadas: um só afastamento, fora de junho.
+            // Auxílio-doença de 01/02 a 31/03/2023 em três ocorrências vinculadas (a segunda, de 21/02 a 10/03, cruza o mês): um só afastamento, fora de junho.
             using (var gps = Empresa()
                 .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR", new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func,
                     OcorrenciaCodigo = "15", OcorrenciaInicio = "20230601", OcorrenciaFim = "20230605" },
-                    new Func04 { NumeroIdentificacao = "101", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230201", OcorrenciaFim = "20230214" },
-                    new Func04 { NumeroIdentificacao = "102", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230215", OcorrenciaFim = "20230228" },
-                    new Func04 { NumeroIdentificacao = "103", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230301", OcorrenciaFim = "20230331" })
+                    new Func04 { NumeroIdentificacao = "101", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230201", OcorrenciaFim = "20230220" },
+                    new Func04 { NumeroIdentificacao = "102", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230221", OcorrenciaFim = "20230310" },
+                    new Func04 { NumeroIdentificacao = "103", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230311", OcorrenciaFim = "20230331" })
                 .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, InssBeneficioConcedido = "0" },
                     new Func04Compl { NumeroIdentificacao = "101", EmpresaCodigo = Emp, FuncionarioCodigo = Func },
                     new Func04Compl { NumeroIdentificacao = "102", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaAnterior = "101" },
@@ -71,11 +71,14 @@ namespace Belvevik.Folha.Tests
                 Assert.Equal(4, patronal.DiasUteisAfastado);
                 Assert.Equal(1, patronal.DiasNaoUteisAfastado);
 
-                // fevereiro: 28 dias, dos quais a empresa paga 15 uma só vez; março: a prorrogação, 31 dias
+                // fevereiro: 28 dias, dos quais a empresa paga 15 uma só vez; março: a prorrogação, 31 dias (27 úteis), nada a pagar
                 var fevereiro = Mes("202302");
                 Assert.Equal(28, fevereiro.TotalDiasAfastamentoMes);
                 Assert.Equal(15, fevereiro.TotalDiasPagarPrev);
-                Assert.Equal(31, Mes("202303").TotalDiasAfastamentoMes);
+                var marco = Mes("202303");
+                Assert.Equal(31, marco.TotalDiasAfastamentoMes);
+                Assert.Equal(27, marco.DiasUteisAfastado);
+                Assert.Equal(0, marco.TotalDiasPagarPrev);
             }
         }
 

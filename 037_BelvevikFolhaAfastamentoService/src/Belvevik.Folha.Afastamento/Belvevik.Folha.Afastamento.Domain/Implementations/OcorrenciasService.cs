@@ -176,7 +176,7 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
                 int diasAuxilioSeguro = auxilioSeguro ? diasAfastadoAteMesAnterior + diasAfastamentoPeriodo : 0;
                 int diasSemAuxilioSeguro = auxilioSeguro ? 0 : diasAfastadoAteMesAnterior + diasAfastamentoPeriodo;
 
-                var diasTotalAfastado = Constantes.DiasPagosEmpresa - diasAfastadoAteMesAnterior;
+                var diasTotalAfastado = Math.Max(Constantes.DiasPagosEmpresa - diasAfastadoAteMesAnterior, 0);
                 var diasPagarOcorrencia = diasTotalAfastado < afastamentoCompetencia.DiasAfastamento ? diasTotalAfastado : afastamentoCompetencia.DiasAfastamento;
 
                 listaOcorrencias.Add(new OcorrenciasViewModel

@@ -15,10 +15,10 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations.Strategies
 
         public int CalcularDias(DateTime afastamentoInicio, DateTime afastamentoFim, DateTime competenciaInicio, DateTime competenciaFim, bool funcionarioDemitidoMes)
         {
-            _competenciaInicio = afastamentoInicio;
+            _competenciaInicio = competenciaInicio;
             _competenciaFim = afastamentoFim;
 
-            return (int)afastamentoFim.Subtract(afastamentoInicio).TotalDays + 1;
+            return (int)afastamentoFim.Subtract(competenciaInicio).TotalDays + 1;
         }
     }
 }   
