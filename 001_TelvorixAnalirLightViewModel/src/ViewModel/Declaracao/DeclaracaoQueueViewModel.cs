@@ -147,8 +147,8 @@ namespace Telvorix.AnalirLight.ViewModel
                     _logger.Info("Os dados da declaração são os mesmo presentes na base.");
                     return;
                 }
-                cacheDeclaracao.DataArquivoAtualizacao = declaracaoDetail.DataArquivoAtualizacao;
-                if(_declaracaoCacheRepository.Update(cacheDeclaracao) > 0)
+                declaracaoDetail.Id = cacheDeclaracao.Id;
+                if(_declaracaoCacheRepository.Update(declaracaoDetail) > 0)
                 {
                     _logger.Info("Update na base local efetuado com sucesso!");
                     _declaracaoService.ExecuteAsync(new DeclaracaoCommand { Id = cacheDeclaracao.Id });
@@ -328,7 +328,7 @@ namespace Telvorix.AnalirLight.ViewModel
                         declaracaoDetail_updated.Id = cachedDeclaracao.Id;
                         if (_declaracaoCacheRepository.Update(declaracaoDetail_updated) > 0)
                         {
-                            if (AddOrUpdateDeclaracaoHistory(cachedDeclaracao, MessageResources.msgUpdatedInLocalDb) > 0)
+                            if (AddOrUpdateDeclaracaoHistory(declaracaoDetail_updated, MessageResources.msgUpdatedInLocalDb) > 0)
                             {
                                 _declaracaoService.ExecuteAsync(new DeclaracaoCommand { Id = declaracaoDetail_updated.Id });
                             }
