@@ -183,7 +183,7 @@ namespace Telvorix.AnalirLight.Persistence.Repositories
                     && c.ArquivoNome == declaracaoDetail.ArquivoNome
                     && c.DataArquivoAtualizacao == declaracaoDetail.DataArquivoAtualizacao);
 
-                if (foundItem != null)
+                if (foundItem == null)
                 {
                     this.Save(obj: declaracaoDetail);
                 }
