@@ -94,9 +94,9 @@ namespace Telvorix.AnalirLight.Persistence
                     var member = Expression.PropertyOrField(expression: item, propertyOrFieldName: key_value.Key);
 
                     Expression e2 = null;
-                    if (member.Type == typeof(Guid?))
+                    if (Nullable.GetUnderlyingType(member.Type) != null)
                     {
-                        e2 = Expression.Constant(value: key_value.Value, type: typeof(Guid?));
+                        e2 = Expression.Constant(value: key_value.Value, type: member.Type);
                     }
                     else
                     {
