@@ -100,6 +100,21 @@ namespace Telvorix.Analir.Sync.Tests
         }
 
         [Fact]
+        public void TransmittedFilesInASubfolder_AreCopiedAndTheSyncGoesOn()
+        {
+            Directory.CreateDirectory(Transmitidas("2021"));
+            File.WriteAllText(Path.Combine(Transmitidas("2021"), "local.DEC"), "l");
+            Directory.CreateDirectory(Path.Combine(Servidor("2021"), "transmitidas", "antigas"));
+            File.WriteAllText(Path.Combine(Servidor("2021"), "transmitidas", "antigas", "servidor.DEC"), "s");
+
+            new Processo(false, "2021");
+
+            Assert.Equal("s", File.ReadAllText(Path.Combine(Transmitidas("2021"), "servidor.DEC")));
+            Assert.True(File.Exists(Path.Combine(Servidor("2021"), "transmitidas", "local.DEC")));
+            Assert.DoesNotContain("Erro", LogText());
+        }
+
+        [Fact]
         public void YearOutside2018To2035_IsRefused()
         {
             Declaracao(Path.Combine(Servidor("2017"), "22222222222"), "22222222222-0000000000", "222.222.222-22", "222.222.222-22");

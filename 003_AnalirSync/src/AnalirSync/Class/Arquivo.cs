@@ -67,7 +67,8 @@ namespace Telvorix.Analir.Sync.Class
                         foreach (var file in diretorioLocal.GetFiles())
                         {
                             var newfilestring = Path.Combine(PastaCriarCopia, diretorioLocal.Name, file.Name);
-                            file.CopyTo(newfilestring, false);
+                            if (!File.Exists(newfilestring))
+                                file.CopyTo(newfilestring, false);
                         }
 
                     }
@@ -115,7 +116,7 @@ namespace Telvorix.Analir.Sync.Class
 
             foreach (var item in lstLocalServidor)
             {
-                var newFile = Diretorio.ToString() + "\\" + item.Name.ToString();
+                var newFile = item.FullName;
                 var newUrlCopia = UrlCopia.ToString() + "\\" + item.Name.ToString();
                 File.Copy(newFile, newUrlCopia, true);
             }
@@ -184,7 +185,7 @@ namespace Telvorix.Analir.Sync.Class
 
                                     var cpf = file.Name.Substring(0, 3) + "." + file.Name.Substring(3, 3) + "." + file.Name.Substring(6, 3) + "-" + file.Name.Substring(9, 2);
                                     var texto = "<item cpf='xxx.xxx.xxx-xx' dataUltimoAcesso=' / / : : ' declaracaoRetificadora='' enderecoDiferente='' exercicio='2021'  inNovaDeclaracao='0' inUtilizouAPP='0' inUtilizouAssistidaFontePagadora='0' inUtilizouAssistidaPlanoSaude='0' inUtilizouOnLine='0'  inUtilizouPGD='1' inUtilizouRascunho='0' inUtilizouSalvarRecuperarOnLine='0' nome='NomeContribuinte' numReciboDecRetif='' numReciboTransmitido='0000000000'  numeroReciboDecAnterior='000000000000' prepreenchida='0' resultadoDeclaracao='IAR' tipoDeclaracao='0' tipoDeclaracaoAES='A' tpIniciada='1' transmitida='0'  versaoBeta='N'/>";
-                                    strConteudo += texto.Replace("xxx.xxx.xxx-xx", cpf).Replace("NomeContribuinte", cpfIdentificadorDeclaracao);
+                                    strConteudo += texto.Replace("xxx.xxx.xxx-xx", cpf).Replace("NomeContribuinte", System.Security.SecurityElement.Escape(cpfIdentificadorDeclaracao));
                                 }
                             }
                         }
