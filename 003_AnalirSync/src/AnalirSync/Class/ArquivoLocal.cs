@@ -150,6 +150,7 @@ namespace Telvorix.Analir.Sync.Class
                 File.Copy(caminhoArquivoXmlServidor, combineServidor, true);
 
                 // Atualizando arquivo conf
+                if (caminhoArquivoConfServidor == null) return;
                 string nomeArquivoConfLocal = Directory.GetFiles(pastaArquivoLocal, "*.conf")
                                                  .FirstOrDefault();
                 if (nomeArquivoConfLocal != null)
