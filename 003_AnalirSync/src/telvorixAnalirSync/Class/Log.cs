@@ -28,7 +28,7 @@ namespace Telvorix.Analir.Sync.Class
             var file = CriarArquivo();
             List<string> linhas = new List<string>();
             linhas.Add(message);
-            System.IO.File.WriteAllLines(file, linhas);
+            System.IO.File.AppendAllLines(file, linhas);
         }
 
         private static string CriarArquivo()
