@@ -174,16 +174,16 @@ namespace Telvorix.Analir.Sync.Class
 
                                     FileCopy(fl, Cpf, PathUrlServer);
                                     // Check file state conf
-                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.Contains("conf") && fl.FileMove.Name.Length == 15)?.FileMove.FullName))
+                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.Contains("conf") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + "."))?.FileMove.FullName))
                                     {
                                         // may be possible rename 
-                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.Contains("conf") && fl.FileMove.Name.Length == 15).FileMove.FullName, Path.Combine(PathUrlServer, Cpf, fl.FileMove.Name.Replace("xml", "conf")));
+                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.Contains("conf") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + ".")).FileMove.FullName, Path.Combine(PathUrlServer, Cpf, fl.FileMove.Name.Replace("xml", "conf")));
                                     }
 
                                     //Check file state .bkp
-                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && fl.FileMove.Name.Length == 15)?.FileMove.FullName))
+                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + "."))?.FileMove.FullName))
                                     {
-                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && fl.FileMove.Name.Length == 15).FileMove.FullName, Path.Combine(PathUrlServer, Cpf, fl.FileMove.Name.Replace("xml", "bkp")));
+                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + ".")).FileMove.FullName, Path.Combine(PathUrlServer, Cpf, fl.FileMove.Name.Replace("xml", "bkp")));
                                     }
                                 }
                                 else
@@ -192,12 +192,12 @@ namespace Telvorix.Analir.Sync.Class
                                     FileCopy(fl, Cpf, newPathServer);
 
                                     // Check file state conf
-                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("conf"))?.FileMove.FullName))
-                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.Contains("conf") && fl.FileMove.Name.Length > 15).FileMove.FullName, Path.Combine(newPathServer, Cpf, fl.FileMove.Name.Replace("xml", "conf")));
+                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("conf") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + "."))?.FileMove.FullName))
+                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.Contains("conf") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + ".")).FileMove.FullName, Path.Combine(newPathServer, Cpf, fl.FileMove.Name.Replace("xml", "conf")));
 
                                     //Check file state .bkp
-                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp"))?.FileMove.FullName))
-                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && fl.FileMove.Name.Length > 15).FileMove.FullName, Path.Combine(newPathServer, Cpf, fl.FileMove.Name.Replace("xml", "bkp")));
+                                    if (File.Exists(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + "."))?.FileMove.FullName))
+                                        File.Move(filesToMove.FirstOrDefault(x => x.Extension.ToLower().Contains("bkp") && x.FileMove.Name.StartsWith(Path.GetFileNameWithoutExtension(fl.FileMove.Name) + ".")).FileMove.FullName, Path.Combine(newPathServer, Cpf, fl.FileMove.Name.Replace("xml", "bkp")));
 
                                 }
                             });
