@@ -143,5 +143,27 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             var recovered = _receiver.WaitResult(message.Id);
             Assert.True(recovered.Result.Success, string.Join(" ", recovered.Result.Messages));
         }
+
+        [Fact]
+        public async Task StuckRecoveryDeletesTheBatchItQueuedAgainAfterAnEarlierRunKeptABatchItCouldNotRead()
+        {
+            var temp = _receiver.Get<IMessageTempRepository>();
+            var unreadable = temp.CreateForBatchIds(new MessageTempBatchModel { Database = "telvorix-integra-messages-000001", MessageIds = new[] { Guid.NewGuid() }, GuidCurrentSession = Guid.NewGuid() });
+            _receiver.Get<IMessageStuckRecoveryAppService>().Execute(CancellationToken.None);
+            Assert.Contains(unreadable, temp.GetIdsPreviousSession()); // kept for a later run
+            temp.Delete(unreadable);
+
+            var message = new MessageModel
+            {
+                Direction = MessageDirection.IN, Database = _receiver.Get<IMessageRepository>().CreateCurrentDatabaseIfNotExists(), Protocol = Guid.NewGuid(),
+                Plugin = "Telvorix.Analir.OnPremises.Integra.Inexistente", PluginQueue = "inexistente", Grouper = "parado-2", Data = System.Text.Encoding.UTF8.GetBytes("{}")
+            };
+            await _receiver.Get<IBusHandler>().SendCommand(new MessageAddCommand(message));
+            var batch = temp.CreateForBatchIds(new MessageTempBatchModel { Database = message.Database, MessageIds = new[] { message.Id }, GuidCurrentSession = Guid.NewGuid() });
+
+            _receiver.Get<IMessageStuckRecoveryAppService>().Execute(CancellationToken.None);
+
+            Assert.DoesNotContain(batch, temp.GetIdsPreviousSession()); // queued again, so not kept to be queued once more
+        }
     }
 }

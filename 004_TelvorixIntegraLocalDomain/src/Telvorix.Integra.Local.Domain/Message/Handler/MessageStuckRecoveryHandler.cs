@@ -76,6 +76,7 @@ namespace Telvorix.Integra.Local.Domain.Message.Handler
             {
                 if (message.CancellationToken.IsCancellationRequested) { break; }
 
+                _isDelete = true;
                 ProcessBatchContentWithResilience(tempContent);
                 UpdateOrDeleteTempContent(tempContent);
             }
@@ -92,8 +93,9 @@ namespace Telvorix.Integra.Local.Domain.Message.Handler
             {
                 if (message.CancellationToken.IsCancellationRequested) { break; }
 
+                _isDelete = true;
                 ProcessTempContent(tempContent);
-                _messageTempRepository.Delete(tempContent.Id);
+                UpdateOrDeleteTempContent(tempContent);
             }
         }
 
@@ -202,7 +204,7 @@ namespace Telvorix.Integra.Local.Domain.Message.Handler
 
             foreach (var tempId in tempIds)
             {
-                if (message.CancellationToken.IsCancellationRequested) { return null; }
+                if (message.CancellationToken.IsCancellationRequested) { return tempContents; }
 
                 MessageTempBaseModel tempContent = _messageTempRepository.GetContent(tempId);
 
@@ -278,9 +280,8 @@ namespace Telvorix.Integra.Local.Domain.Message.Handler
                 else
                 {
                     _logger.Error(GetType().Name, $"Falha ao ler mensagem {messageId}.", ex);
+                    _isDelete = false;
                 }
-
-                _isDelete = false;
             }
 
             return null;
