@@ -18,11 +18,14 @@ namespace Telvorix.Integra.Local.Domain.Message.Validation
             RuleFor(m => m.Entity.MessageToUpdate).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageUpdateResultModel.MessageToUpdate)))
                                             .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", nameof(MessageUpdateResultModel.MessageToUpdate)));
 
+            When(m => m.Entity.MessageToUpdate != null, () =>
+            {
             RuleFor(m => m.Entity.MessageToUpdate.Id).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", $"{nameof(MessageUpdateResultModel.MessageToUpdate)}.{nameof(MessageModel.Id)}"))
                                                      .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", $"{nameof(MessageUpdateResultModel.MessageToUpdate)}.{nameof(MessageModel.Id)}"));
 
             RuleFor(m => m.Entity.MessageToUpdate.Rev).NotNull().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", $"{nameof(MessageUpdateResultModel.MessageToUpdate)}.{nameof(MessageModel.Rev)}"))
                                                       .NotEmpty().WithMessage(string.Format(CultureInfo.InvariantCulture, "O campo {0} é obrigatório.", $"{nameof(MessageUpdateResultModel.MessageToUpdate)}.{nameof(MessageModel.Rev)}"));
+            });
 
             When(m => m.Entity.Success, () =>
             {
