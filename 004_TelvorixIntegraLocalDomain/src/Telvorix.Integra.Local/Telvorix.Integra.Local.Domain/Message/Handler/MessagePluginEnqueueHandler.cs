@@ -122,7 +122,7 @@ namespace Telvorix.Integra.Local.Domain.Message.Handler
             {
                 Database = database,
                 Ids = addedMessagesIds
-            }));
+            })).GetAwaiter().GetResult();
         }
 
         private HashSet<string> EnqueueOrdering(MessagePluginEnqueueCommand message)
