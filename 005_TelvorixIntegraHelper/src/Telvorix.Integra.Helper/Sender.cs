@@ -40,12 +40,15 @@ namespace Telvorix.Integra.Helper
 
         private static async Task<SenderResult<IEnumerable<PostItemResultVM>>> InternalSendAsync(SenderOptions options, string json, Dictionary<string, string> headers)
         {
-            string bearerToken = options.JwtTokenManager.GetToken(options.JwtTokenOptions).GetAwaiter().GetResult();
+            string bearerToken = options.JwtTokenManager?.GetToken(options.JwtTokenOptions).GetAwaiter().GetResult();
             using (StringContent content = new StringContent(json, Encoding.UTF8, "application/json"))
             {
                 using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(options.Uri)) { Content = content })
                 {
-                    request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearerToken);
+                    if (bearerToken != null)
+                    {
+                        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearerToken);
+                    }
                     if (headers != null)
                     {
                         foreach (var header in headers)
