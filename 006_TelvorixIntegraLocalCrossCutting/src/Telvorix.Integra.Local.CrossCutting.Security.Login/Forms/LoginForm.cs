@@ -13,6 +13,7 @@ namespace Telvorix.Integra.Local.CrossCutting.Security.Login.Forms
 
         private readonly string _clientId = "CLIENT_ID_PLACEHOLDER";
         private readonly string _clientScopes = "openid offline_access integra";
+        private string _state;
 
         public LoginForm(Uri loginHostUrl, Uri loginRedirectUrl)
         {
@@ -59,6 +60,7 @@ namespace Telvorix.Integra.Local.CrossCutting.Security.Login.Forms
         {
             var nonce = CreateRandomKeyString(64);
             var state = Guid.NewGuid().ToString();
+            _state = state;
             var loginAuthorizeRequest = "?" +
                 "client_id=" + _clientId +
                 "&response_type=code id_token" +
@@ -87,6 +89,10 @@ namespace Telvorix.Integra.Local.CrossCutting.Security.Login.Forms
                     if (!string.IsNullOrEmpty(error))
                     {
                         MessageBox.Show(this, error, "Falha ao efetuar login", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                    else if (string.IsNullOrEmpty(_state) || !string.Equals(data.Get("state"), _state, StringComparison.Ordinal))
+                    {
+                        MessageBox.Show(this, "Resposta de login inválida.", "Falha ao efetuar login", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     else
                     {
