@@ -35,7 +35,13 @@ namespace Telvorix.Integra.Local.Infra.Pool
                 {
                 }
             }
-            var obj = _objects.TryTake(out var result) ? result : _objectGenerator();
+            T result;
+            bool taken;
+            lock (_objectsLock)
+            {
+                taken = _objects.TryTake(out result);
+            }
+            var obj = taken ? result : _objectGenerator();
             Interlocked.Increment(ref _inUseCount);
             return obj;
         }
@@ -49,7 +55,10 @@ namespace Telvorix.Integra.Local.Infra.Pool
                 }
             }
 
-            _objects.Add(item);
+            lock (_objectsLock)
+            {
+                _objects.Add(item);
+            }
             Interlocked.Decrement(ref _inUseCount);
         }
 
