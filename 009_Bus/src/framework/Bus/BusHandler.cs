@@ -31,9 +31,13 @@ namespace Telvorix.Core.Infra.CrossCutting.Bus
 
             var commandService = _serviceProvider.GetService<INotificationHandler<TEvent>>() ??
                                  throw new ArgumentNullException(@event?.MessageType);
-            commandService.Handle(@event);
+            return AwaitDefault<TResult>(commandService.Handle(@event));
+        }
 
-            return Task.FromResult<TResult>(default);
+        private static async Task<TResult> AwaitDefault<TResult>(Task task)
+        {
+            await task.ConfigureAwait(false);
+            return default(TResult);
         }
 
         public Task SendCommand<TCommand>(TCommand command)
