@@ -191,7 +191,7 @@ namespace Telvorix.Core.Data.CouchDB
                     result.AddRange(args.ResultSelect(bucketResult));
                 }
 
-                if (result.Count >= args.Limit)
+                if (args.Limit > 0 && result.Count >= args.Limit)
                 {
                     break;
                 }
@@ -209,7 +209,7 @@ namespace Telvorix.Core.Data.CouchDB
                 }
             }
 
-            return result.Take(args.Limit);
+            return args.Limit > 0 ? result.Take(args.Limit) : result;
         }
 
         public async Task<IEnumerable<CouchDBDatabaseValue<string>>> FindDatabasesForIdsAsync(
