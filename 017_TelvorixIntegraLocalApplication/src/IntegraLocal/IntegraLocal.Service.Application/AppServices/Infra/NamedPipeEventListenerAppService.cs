@@ -135,6 +135,10 @@ namespace Telvorix.Integra.Local.Application.AppServices.Infra
                 {
                     ExecuteNamedPipeServer();
                 }
+                catch (ThreadInterruptedException)
+                {
+                    break;
+                }
                 catch (Exception ex)
                 {
                     _logger.Error(GetType().Name, "Falha ao aguardar mensagens (pipe).", ex);
