@@ -14,7 +14,7 @@ namespace Telvorix.Integra.Local.Application.Mapper
             CreateMap<Telvorix.Integra.Local.Domain.Contracts.Model.LoginModel, Contracts.ViewModel.LoginVM>();
             CreateMap<Telvorix.Integra.Local.Domain.Contracts.Model.LogoutModel, Contracts.ViewModel.LogoutVM>();
             CreateMap<Telvorix.Integra.Local.Domain.Contracts.Model.LoginParametersModel, Contracts.ViewModel.LoginParametersVM>();
-            CreateMap<Health.CouchdbServiceCheckResultModel, Contracts.ViewModel.Health.WindowsServiceStartResultVM>();
+            CreateMap<Health.WindowsServiceStartResultModel, Contracts.ViewModel.Health.WindowsServiceStartResultVM>();
             CreateMap<Telvorix.Integra.Local.Domain.Contracts.Model.MessageProcessingModel, Contracts.ViewModel.MessageProcessingVM>();
         }
     }
