@@ -53,9 +53,9 @@ namespace Telvorix.AnalirLight.Messaging.Http
                     }
                 }
 
-                if (prop.PropertyType.IsSubclassOf(typeof(HttpPostedFileBase)))
+                if (typeof(HttpPostedFileBase).IsAssignableFrom(prop.PropertyType))
                 {
-                    var obj = prop.PropertyType.GetProperty("InputStream").GetValue(prop.GetValue(vm)) as Stream;
+                    var obj = prop.GetValue(vm) == null ? null : prop.PropertyType.GetProperty("InputStream").GetValue(prop.GetValue(vm)) as Stream;
                     if (obj != null)
                     {
                         var fileName = prop.PropertyType.GetProperty("FileName").GetValue(prop.GetValue(vm))?.ToString();
