@@ -182,7 +182,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Message {
 
         private static string GetViewFunctionForGroup(MessageQueryGroupVM query, out string versionHash) {
             var key = GetViewListKey(query);
-            var value = "{" + string.Join(",", query.IndexDef.OutputProperties.Select(p => $"{p.Split('.').Last()}:{GetKeyPropertyName(p)}")) + "}";
+            var value = "{" + string.Join(",", query.IndexDef.OutputProperties.Select(p => $"{Regex.Replace(p.Split('.').Last(), @"\[[0-9]+\]", string.Empty)}:{GetKeyPropertyName(p)}")) + "}";
             string view = GetViewFromKeyValue(query, key, value, out versionHash);
             return view;
         }
@@ -276,8 +276,14 @@ namespace Telvorix.Integra.Local.Infra.Data.Message {
 
         #region CreateUpdateViewsIfNotExists
 
+        private bool IsViewCached(string viewName, string viewVersionHash) {
+            lock (_tryCreateViewLock) {
+                return _tryCreateView.TryGetValue(viewName, out var cachedHash) && cachedHash == viewVersionHash;
+            }
+        }
+
         private void CreateViewListIfNotExists(Guid id, string viewName, int version, string viewFunction, string viewVersionHash) {
-            if (!_tryCreateView.ContainsKey(viewName) || _tryCreateView[viewName] != viewVersionHash) { //Faz uma verificação sem lock antes de prosseguir
+            if (!IsViewCached(viewName, viewVersionHash)) { //Faz uma verificação rápida antes de prosseguir
                 lock (_tryCreateViewLock) {
                     if (!_tryCreateView.ContainsKey(viewName) || _tryCreateView[viewName] != viewVersionHash) { //Faz uma verificação dentro do lock para não repetir umavz que o acesso foi enfileirado
                         CreateViewListIfNotExistsNoLock(id, viewName, version, viewFunction, viewVersionHash);
@@ -287,7 +293,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Message {
         }
 
         private void CreateViewGroupIfNotExists(Guid id, string viewName, int version, string viewFunction, string viewVersionHash) {
-            if (!_tryCreateView.ContainsKey(viewName) || _tryCreateView[viewName] != viewVersionHash) { //Faz uma verificação sem lock antes de prosseguir
+            if (!IsViewCached(viewName, viewVersionHash)) { //Faz uma verificação rápida antes de prosseguir
                 lock (_tryCreateViewLock) {
                     if (!_tryCreateView.ContainsKey(viewName) || _tryCreateView[viewName] != viewVersionHash) { //Faz uma verificação dentro do lock para não repetir umavz que o acesso foi enfileirado
                         CreateUpdateViewGroupIfNotExistsNoLock(id, viewName, version, viewFunction, viewVersionHash);
