@@ -129,8 +129,8 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             lock (_tryInitializeLastSeqLock.GetOrAdd(query.Database, _ => new object()))
             lock (_getMessageLastSeqLock.GetOrAdd(query.Database, _ => new object()))
             {
-                _initializedLastSeq.Remove(query.Database);
-                _lastSeq.Remove(query.Database);
+                lock (_initializedLastSeq) { _initializedLastSeq.Remove(query.Database); }
+                lock (_lastSeq) { _lastSeq.Remove(query.Database); }
             }
             return true;
         }
@@ -142,7 +142,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             InitializeLastSeq(dataBase);
             lock (_getMessageLastSeqLock.GetOrAdd(dataBase, _ => new object()))
             {
-                string command = $"_changes?since={_lastSeq[dataBase]}&limit=1&include_docs=true&filter={_queueFilterPath}";
+                string command = $"_changes?since={GetLastSeq(dataBase)}&limit=1&include_docs=true&filter={_queueFilterPath}";
                 string messagesJson = ExecuteHandlingQueueNotFound(dataBase, () => _couchDBContext.GetAsync(dataBase, command)).GetAwaiter().GetResult();
                 var json = new { results = new[] { new { seq = 0, doc = new { _id = string.Empty, _rev = string.Empty, date = DateTime.MinValue, message = string.Empty, keep = false } } } };
                 var messages = JsonConvert.DeserializeAnonymousType(messagesJson, json);
@@ -175,15 +175,31 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
                     {
                         DumpDatabaseQueueLostItemsAsync(dataBase, recreationDecision.LastItemProcessedDate.Value).GetAwaiter().GetResult();
                         _couchDBContext.DeleteDatabaseAsync(dataBase).GetAwaiter().GetResult();
-                        _createdDatabase.Remove(dataBase);
-                        _initializedLastSeq.Remove(dataBase);
-                        _lastSeq.Remove(dataBase);
+                        lock (_createdDatabase) { _createdDatabase.Remove(dataBase); }
+                        lock (_initializedLastSeq) { _initializedLastSeq.Remove(dataBase); }
+                        lock (_lastSeq) { _lastSeq.Remove(dataBase); }
                         string message = $"A base de dados {dataBase} foi recriada.";
                         _logger.Info(GetType().Name, message);
                         _integraLogRepository.AddAsync(new PurgeLogModel { Databases = new[] { dataBase }, Message = message }).GetAwaiter().GetResult();
                     }
                 }
                 CreateDatabaseIfNotExists(dataBase);
+            }
+        }
+
+        private static bool ContainsLocked(HashSet<string> set, string item)
+        {
+            lock (set)
+            {
+                return set.Contains(item);
+            }
+        }
+
+        private int GetLastSeq(string dataBase)
+        {
+            lock (_lastSeq)
+            {
+                return _lastSeq[dataBase];
             }
         }
 
@@ -308,31 +324,31 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             var doc = JsonConvert.DeserializeAnonymousType(ExecuteHandlingQueueNotFound(dataBase,
                 () => _couchDBContext.GetAsync(dataBase, _queueLastSeqDocId),
                 () => notFoundHandled = true).GetAwaiter().GetResult(), new { _rev = string.Empty, value = 0 });
-            int lastSeq = _lastSeq[dataBase];
+            int lastSeq = GetLastSeq(dataBase);
             bool isSequenceLowerThanInternal = nextLastSeq <= lastSeq;
             bool isSequenceLowerThanCouch = doc.value < lastSeq && !isSequenceLowerThanInternal;
             if (notFoundHandled || isSequenceLowerThanCouch)
             {
                 _logger.Warning(GetType().Name, $"A sequência da fila {dataBase} foi reiniciada devido ao expurgo de dados.");
-                _lastSeq[dataBase] = doc.value;
+                lock (_lastSeq) { _lastSeq[dataBase] = doc.value; }
                 return false;
             }
             var lastSeqDoc = new { _id = _queueLastSeqDocId, doc._rev, value = nextLastSeq, dateTime = DateTime.Now, queueItemDate = queueItemDate };
-            _couchDBContext.PutAsync(dataBase, _queueLastSeqDocId, JsonConvert.SerializeObject(lastSeqDoc));
-            _lastSeq[dataBase] = nextLastSeq;
+            _couchDBContext.PutAsync(dataBase, _queueLastSeqDocId, JsonConvert.SerializeObject(lastSeqDoc)).GetAwaiter().GetResult();
+            lock (_lastSeq) { _lastSeq[dataBase] = nextLastSeq; }
             return true;
         }
 
         private void InitializeLastSeq(string dataBase)
         {
-            if (!_initializedLastSeq.Contains(dataBase))
+            if (!ContainsLocked(_initializedLastSeq, dataBase))
             {
                 lock (_tryInitializeLastSeqLock.GetOrAdd(dataBase, _ => new object()))
                 {
-                    if (!_initializedLastSeq.Contains(dataBase))
+                    if (!ContainsLocked(_initializedLastSeq, dataBase))
                     {
                         InitializeLastSeqNoLock(dataBase);
-                        _initializedLastSeq.Add(dataBase);
+                        lock (_initializedLastSeq) { _initializedLastSeq.Add(dataBase); }
                     }
                 }
             }
@@ -350,7 +366,8 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
                 }
                 else
                 {
-                    _lastSeq[dataBase] = JsonConvert.DeserializeAnonymousType(lastSeqDoc, new { value = 0 }).value;
+                    int value = JsonConvert.DeserializeAnonymousType(lastSeqDoc, new { value = 0 }).value;
+                    lock (_lastSeq) { _lastSeq[dataBase] = value; }
                 }
             }
             catch (Exception ex)
@@ -363,18 +380,18 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             }
             if (trySetDefault)
             {
-                _couchDBContext.PostIgnoringConflictAsync(dataBase, string.Empty, JsonConvert.SerializeObject(new { _id = _queueLastSeqDocId, value = 0 }));
-                _lastSeq[dataBase] = 0;
+                _couchDBContext.PostIgnoringConflictAsync(dataBase, string.Empty, JsonConvert.SerializeObject(new { _id = _queueLastSeqDocId, value = 0 })).GetAwaiter().GetResult();
+                lock (_lastSeq) { _lastSeq[dataBase] = 0; }
             }
         }
 
         private void CreateDatabaseIfNotExists(string dataBase)
         {
-            if (!_createdDatabase.Contains(dataBase))
+            if (!ContainsLocked(_createdDatabase, dataBase))
             {
                 lock (_tryCreateDatabaseLock.GetOrAdd(dataBase, _ => new object()))
                 {
-                    if (!_createdDatabase.Contains(dataBase))
+                    if (!ContainsLocked(_createdDatabase, dataBase))
                     {
                         _logger.Info(GetType().Name, "Verificando existencia da base de dados " + dataBase + "...");
                         bool created = _couchDBContext.CreateDatabaseIfNotExistsAsync(dataBase).GetAwaiter().GetResult();
@@ -384,7 +401,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
                             _logger.Info(GetType().Name, "Base de dados '" + dataBase + "' criada.");
                             QueueDatabaseCreated.Raise(new QueueDatabaseCreatedEventModel { Database = dataBase });
                         }
-                        _createdDatabase.Add(dataBase);
+                        lock (_createdDatabase) { _createdDatabase.Add(dataBase); }
                     }
                 }
             }
@@ -465,9 +482,9 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             }
             else if (tryNumber == 2)
             {
-                _createdDatabase.Remove(dataBase);
+                lock (_createdDatabase) { _createdDatabase.Remove(dataBase); }
                 CreateDatabaseIfNotExists(dataBase);
-                _initializedLastSeq.Remove(dataBase);
+                lock (_initializedLastSeq) { _initializedLastSeq.Remove(dataBase); }
                 InitializeLastSeq(dataBase);
                 tryAgain = true;
             }
