@@ -188,7 +188,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
                 machineInfo.Uploaded = GetMachineUploadedFlag(); // Verifica o valor atualizado do registro para garantir que outro processo não tenha feito o upload enquanto aguardava o mutex.
                 if (!machineInfo.Uploaded)
                 {
-                    await Upload(admEndpoint, numeroCol, jwtTokenOptions, machineInfo).ConfigureAwait(false);
+                    Upload(admEndpoint, numeroCol, jwtTokenOptions, machineInfo).GetAwaiter().GetResult();
                     using (var regBase = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32))
                     using (var subRegKey = regBase.OpenSubKey(_registrySubKeyPath, true))
                     {
