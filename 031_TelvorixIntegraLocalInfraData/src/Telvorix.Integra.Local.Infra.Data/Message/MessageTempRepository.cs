@@ -213,6 +213,11 @@ namespace Telvorix.Integra.Local.Infra.Data.Message
 
         private IEnumerable<Guid> GetIdByCondition(Func<string, bool> isValidCondition)
         {
+            if (!Directory.Exists(GetDirectory()))
+            {
+                return new List<Guid>();
+            }
+
             return Directory.GetFiles(GetDirectory(), $"{FileNamePrefix}*.json")
                 .Where(f => _idRegex.Match(f).Success && isValidCondition(f))
                 .Select(f => new Guid(_idRegex.Match(f).Groups["token"].Value))
