@@ -81,7 +81,7 @@ namespace Telvorix.Integra.Local.Receiver.Tests
         private void Start()
         {
             _token = (string)JObject.Parse(Send("connect/token", "grant_type=client_credentials&client_id=tests&client_secret=tests", null))["access_token"];
-            Send("adm/Oferta", new JObject { ["ofertaGuid"] = OfferReturn, ["sistemaGuid"] = Guid.NewGuid(), ["tipoMensagemGuid"] = Guid.NewGuid() }.ToString(), _token);
+            Send("adm/Oferta", new JObject { ["ofertaGuid"] = OfferReturn, ["sistemaGuid"] = Guid.NewGuid(), ["sistemaDescricao"] = "Analir", ["tipoMensagemGuid"] = Guid.NewGuid(), ["tipoMensagemDescricao"] = "Retorno" }.ToString(), _token);
             Send("adm/queue", _queues.ToString(), _token);
             Send("_stub/download", new JObject { ["Posts"] = new JArray(_posts) }.ToString(), null);
 
@@ -121,6 +121,16 @@ namespace Telvorix.Integra.Local.Receiver.Tests
         public MessageModel Read(Guid id, bool includeData = false) => Query
             .SendQuery<MessageQueryDetailBulkModel, IEnumerable<MessageModel>>(new MessageQueryDetailBulkModel { Ids = new[] { id }, IsUnknownDatabase = true, IncludeData = includeData })
             .SingleOrDefault();
+
+        /// <summary>The reply a plug-in handed back for the server under the given grouper (a message out, queued to send), once stored.</summary>
+        public JObject WaitReply(string grouper)
+        {
+            JObject reply = null;
+            Assert.True(SpinWait.SpinUntil(() => (reply = JObject.Parse(new WebClient().DownloadString($"http://127.0.0.1:5986/{Get<IMessageRepository>().GetCurrentDatabaseName()}/_all_docs?include_docs=true"))["rows"]
+                .Select(r => (JObject)r["doc"]).FirstOrDefault(d => (string)d["direction"] == "out" && (string)d["grouper"] == grouper)) != null, 30000), $"resposta ao servidor ({grouper})");
+            var message = Query.SendQuery<MessageQueryDetailBulkModel, IEnumerable<MessageModel>>(new MessageQueryDetailBulkModel { Ids = new[] { (Guid)reply["_id"] }, IsUnknownDatabase = true, IncludeData = true, DecompressData = true }).Single();
+            return JObject.Parse(System.Text.Encoding.UTF8.GetString(message.Data));
+        }
 
         public void Dispose()
         {

@@ -109,6 +109,7 @@ namespace Telvorix.Integra.Local.Receiver.Tests
             var noDeclaration = _receiver.WaitResult(_noDeclaration);
             Assert.False(noDeclaration.Result.Success);
             Assert.Equal(new[] { "Erro na integração" }, noDeclaration.Result.Messages);
+            Assert.Equal(13, (int)_receiver.WaitReply("98765432100")["StatusWorkFlow"]); // the server is told the import failed
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao
                         .Instance()
                         .Execute(integradorReceitaXmlModel);
 
-                var result = service.Result;
+                var result = service.GetAwaiter().GetResult();
 
                 if (result.Success)
                 {
@@ -71,7 +71,12 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao
 
                 Log.Create(EnumTipoLog.Info, $"Erro na integração ou não foi possível encontrar o CPF: {integradorReceitaXmlModel.CpfContribuinte} na máquina.");
 
-                return ReceiverActionPluginResult.ForError("Erro na integração", false);
+                return ReceiverActionPluginResult
+                        .ForError("Erro na integração", false)
+                        .SetServerUpdatePayload(new ReceiverActionPluginServerUpdatePayload
+                        {
+                            Data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result))
+                        });
             }
             catch (TreatException ex)
             {
@@ -85,7 +90,12 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao
 
                 dataEnd.Success = false;
 
-                return ReceiverActionPluginResult.ForError("Erro na Integracao.", false);
+                return ReceiverActionPluginResult
+                        .ForError("Erro na Integracao.", false)
+                        .SetServerUpdatePayload(new ReceiverActionPluginServerUpdatePayload
+                        {
+                            Data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(dataEnd))
+                        });
             }
         }
 
