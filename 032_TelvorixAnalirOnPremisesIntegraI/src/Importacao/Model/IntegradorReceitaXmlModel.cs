@@ -15,6 +15,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Model
         {
             Referencia = new Dictionary<string, List<string>>();
             NoRaizItem = new List<string>();
+            ForcaSecao = new List<string>();
             NumeroCol = numeroCol;
             CpfContribuinte = cpfContribuinte;
             AnoExercicio = anoExercicio;
