@@ -47,7 +47,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Utils
             {
                 using (var subKey = baseKey.OpenSubKey(pathRegistry))
                 {
-                    if (subKey != null)
+                    if (subKey != null && subKey.GetValue("InstallLocation") != null)
                     {
                         var appPath = subKey.GetValue("InstallLocation").ToString().Split('\\');
                         var path = string.Join("\\", appPath.Take(appPath.Length - 1));
