@@ -11,7 +11,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Utils
         {
             LogException();
         }
-        public TreatException(string message)
+        public TreatException(string message) : base(message)
         {
             Log(EnumTipoLog.Warning, message);
         }
