@@ -15,8 +15,10 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Utils
         public static T Serialize(string pathFile)
         {
             System.Xml.Serialization.XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-            StreamReader streamReader = new StreamReader(pathFile);
-            return xmlSerializer.Deserialize(streamReader) as T;
+            using (StreamReader streamReader = new StreamReader(pathFile))
+            {
+                return xmlSerializer.Deserialize(streamReader) as T;
+            }
         }
 
         /// <summary>
