@@ -67,6 +67,17 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Tests
         }
 
         [Fact]
+        public void Exclusive_taxation_total_includes_the_financial_investment_income()
+        {
+            var doc = Declaracao("colecaoRendPJTitular");
+            doc.Element(Ns + "rendTributacaoExclusiva").Add(XElement.Parse($"<rendAplicacoesQuadroAuxiliar xmlns=\"{Ns}\" totais=\"0,00\"><item valor=\"1000,00\" /></rendAplicacoesQuadroAuxiliar>"));
+
+            Recalcula(doc);
+
+            Assert.Equal("1750,00", Total(doc, "rendTributacaoExclusiva", "total"));
+        }
+
+        [Fact]
         public void Retirement_exempt_part_is_kept_when_there_is_no_accumulated_income()
         {
             var doc = Recalcula(Declaracao("parcIsentaAposentadoriaQuadroAuxiliar", "valor=\"24000,00\" valor13Salario=\"2000,00\""));

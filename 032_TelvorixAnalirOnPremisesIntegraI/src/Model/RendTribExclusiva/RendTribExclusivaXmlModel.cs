@@ -95,7 +95,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Model.RendTribExclusiva
 
         private string CalcularTotalizador()
         {
-            return (Convert.ToDecimal(DecimoTerceiro.TreatDecimalValue(), System.Globalization.CultureInfo.GetCultureInfo("pt-BR")) + Convert.ToDecimal(Outros.TreatDecimalValue(), System.Globalization.CultureInfo.GetCultureInfo("pt-BR"))).ToString();
+            return (Convert.ToDecimal(DecimoTerceiro.TreatDecimalValue(), System.Globalization.CultureInfo.GetCultureInfo("pt-BR")) + Convert.ToDecimal(Outros.TreatDecimalValue(), System.Globalization.CultureInfo.GetCultureInfo("pt-BR")) + Convert.ToDecimal(RendAplicacoesQuadroAuxiliar?.Total.TreatDecimalValue(), System.Globalization.CultureInfo.GetCultureInfo("pt-BR"))).ToString();
         }
     }
 }

@@ -74,7 +74,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                 decimal? soma13DependenteAux = modelCalculo?.RendaPJXml?.ColecaoRendPJDependente?.SomaDecimaTerceiro() is not null ?
                     modelCalculo?.RendaPJXml?.ColecaoRendPJDependente?.SomaDecimaTerceiro() : 0;
 
-                decimal total = outros;
+                decimal total = outros + Convert.ToDecimal(modelCalculo?.RendTribExclusiva?.RendAplicacoesQuadroAuxiliar?.Total.TreatDecimalValue(), System.Globalization.CultureInfo.GetCultureInfo("pt-BR"));
                 decimal? soma = total + soma13TitularAux;
                 decimal? total2 = soma + soma13DependenteAux;
 
