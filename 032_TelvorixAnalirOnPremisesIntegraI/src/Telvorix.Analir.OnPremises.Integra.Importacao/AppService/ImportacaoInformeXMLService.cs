@@ -131,9 +131,9 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                     var elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem() && x.Parent.Name.LocalName == noArray.LastItem(2)).FirstOrDefault();
                     var elementServidor = docServer.Descendants().Where(x => x.Name.LocalName == noArray.LastItem() && x.Parent.Name.LocalName == noArray.LastItem(2)).FirstOrDefault();
 
-                    if (noArray.Length > 3)
+                    if (noArray.Length > 3 && elementServidor != null)
                     {
-                        elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem() && x.Parent.Name.LocalName == noArray.LastItem(2) && x.Parent.Attributes().FirstOrDefault().Value == elementServidor.Parent.Attributes().FirstOrDefault().Value).FirstOrDefault();
+                        elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem() && x.Parent.Name.LocalName == noArray.LastItem(2) && x.Parent.Attributes().FirstOrDefault()?.Value == elementServidor.Parent.Attributes().FirstOrDefault()?.Value).FirstOrDefault();
 
                         //          Posso criar várias ocorrencias de um no que é filho porém existe o no pai como pode ser visto abaixo, serão criados vários <cad_beneficiario>
                         //        <cad_benefs>
@@ -143,11 +143,11 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
 
                         if (elementLocal == null)
                         {
-                            elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem(2) && x.Attributes().FirstOrDefault().Name == elementServidor.Parent.FirstAttribute.Name && x.Attributes().FirstOrDefault().Value == elementServidor.Parent.FirstAttribute.Value).FirstOrDefault();
-                            elementLocal.Add(elementServidor);
+                            elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem(2) && x.Attributes().FirstOrDefault()?.Name == elementServidor.Parent.FirstAttribute?.Name && x.Attributes().FirstOrDefault()?.Value == elementServidor.Parent.FirstAttribute?.Value).FirstOrDefault();
+                            elementLocal?.Add(elementServidor);
                         }
 
-                        elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem() && x.Parent.Name.LocalName == noArray.LastItem(2) && x.Parent.Attributes().FirstOrDefault().Value == elementServidor.Parent.Attributes().FirstOrDefault().Value).FirstOrDefault();
+                        elementLocal = docLocal.Descendants().Where(x => x.Name.LocalName == noArray.LastItem() && x.Parent.Name.LocalName == noArray.LastItem(2) && x.Parent.Attributes().FirstOrDefault()?.Value == elementServidor.Parent.Attributes().FirstOrDefault()?.Value).FirstOrDefault();
                     }
 
                     var referencia = integraImportacao.Referencia.FirstOrDefault(x => x.Key == noIntegrador);
@@ -161,7 +161,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                                 if (integraImportacao != null && integraImportacao.ForcaSecao.Any(force => force == noIntegrador))
                                 {
                                     Log.Create(EnumTipoLog.Info, children.ToString());
-                                    elementLocal.Add(children);
+                                    elementLocal?.Add(children);
                                 }
                                 else if (!string.IsNullOrWhiteSpace(referencia.Key))
                                 {
@@ -270,6 +270,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
                 CriaArquivoBat(pathBatConf, pathArchiveXml);
                 Log.Create(EnumTipoLog.Info, $"pathBatConf: {pathBatConf}" + $"pathArchiveXml: {pathArchiveXml}" + $"pathArchives:{arquivos}");
                 var pathBat = Process.Start(ComandoBat(pathBatConf));
+                pathBat.WaitForExit();
 
                 if (pathBat.HasExited)
                 {
@@ -344,6 +345,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.AppService
             qtde++;
             CriaArquivoBat(pathBatConfLocal, xmlLocal);
             var pathBat = Process.Start(ComandoBat(pathBatConfLocal));
+            pathBat.WaitForExit();
 
             if (pathBat.HasExited)
             {
