@@ -78,6 +78,18 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Tests
         }
 
         [Fact]
+        public void Titular_rent_total_is_written_when_the_declaration_has_no_dependants_section()
+        {
+            var doc = Declaracao("rendPFTitular");
+            doc.Element(Ns + "rendPFDependente").Remove();
+            doc.Descendants(Ns + "janeiro").First().SetAttributeValue("alugueis", "1500,00");
+
+            Recalcula(doc);
+
+            Assert.Equal("1500,00", Total(doc, "rendPFTitular", "totalAlugueis"));
+        }
+
+        [Fact]
         public void Retirement_exempt_part_is_kept_when_there_is_no_accumulated_income()
         {
             var doc = Recalcula(Declaracao("parcIsentaAposentadoriaQuadroAuxiliar", "valor=\"24000,00\" valor13Salario=\"2000,00\""));

@@ -40,10 +40,11 @@ public class RendPFService : Singleton<RendPFService>
             var node = docLocal
                 .Descendants()
                 .FirstOrDefault(x => x.Name.LocalName == "rendPFTitular")
-                .Attributes("totalAlugueis")
+                ?.Attributes("totalAlugueis")
                 .FirstOrDefault();
 
-            node.SetValue(model.RendaPFTitularXml?.TotalAluguel?.ToString().TreatDecimalValue());
+            var valor = model.RendaPFTitularXml?.TotalAluguel?.ToString().TreatDecimalValue();
+            if (valor != null) node?.SetValue(valor);
         }
         catch (TreatException t)
         {
@@ -59,10 +60,11 @@ public class RendPFService : Singleton<RendPFService>
             var node = docLocal
                 .Descendants()
                 .FirstOrDefault(x => x.Name.LocalName == "rendPFTitular")
-                .Attributes("totalExterior")
+                ?.Attributes("totalExterior")
                 .FirstOrDefault();
 
-            node.SetValue(model.RendaPFTitularXml?.TotalExterior?.ToString().TreatDecimalValue());
+            var valor = model.RendaPFTitularXml?.TotalExterior?.ToString().TreatDecimalValue();
+            if (valor != null) node?.SetValue(valor);
         }
         catch (TreatException t)
         {
@@ -76,12 +78,15 @@ public class RendPFService : Singleton<RendPFService>
         try
         {
 
+            var valor = model.RendaPFTitularXml?.TotalOutros?.ToString().TreatDecimalValue();
+            if (valor == null) return;
+
             docLocal
                 .Descendants()
                 .FirstOrDefault(x => x.Name.LocalName == "rendPFTitular")
-                .Attributes("totalOutros")
+                ?.Attributes("totalOutros")
                 .FirstOrDefault()
-                .SetValue(model.RendaPFTitularXml.TotalOutros.ToString().TreatDecimalValue());
+                ?.SetValue(valor);
         }
         catch (TreatException t)
         {
@@ -98,10 +103,11 @@ public class RendPFService : Singleton<RendPFService>
             var node = docLocal
                 .Descendants()
                 .FirstOrDefault(x => x.Name.LocalName == "rendPFDependente")
-                .Attributes("totalAlugueis")
+                ?.Attributes("totalAlugueis")
                 .FirstOrDefault();
 
-            node.SetValue(model?.RendaPFDependenteXml?.TotalAluguel?.ToString().TreatDecimalValue());
+            var valor = model?.RendaPFDependenteXml?.TotalAluguel?.ToString().TreatDecimalValue();
+            if (valor != null) node?.SetValue(valor);
         }
         catch (TreatException t)
         {
@@ -127,8 +133,8 @@ public class RendPFService : Singleton<RendPFService>
                 
                 docLocal
                     .Descendants().FirstOrDefault(x => x.Name.LocalName == "rendPFDependente")
-                    .Elements().FirstOrDefault(x => x.Attribute("cpf").Value == data.Cpf)
-                    .Elements().FirstOrDefault(x => x.Name.LocalName == "rendimentos")
+                    ?.Elements().FirstOrDefault(x => x.Attribute("cpf")?.Value == data.Cpf)
+                    ?.Elements().FirstOrDefault(x => x.Name.LocalName == "rendimentos")
                     ?.SetAttributeValue("totalAlugueis", data?.Rendimentos[0]?.TotalAluguel);
                 
             });
@@ -149,10 +155,11 @@ public class RendPFService : Singleton<RendPFService>
             var node = docLocal
                 .Descendants()
                 .FirstOrDefault(x => x.Name.LocalName == "rendPFDependente")
-                .Attributes("totalExterior")
+                ?.Attributes("totalExterior")
                 .FirstOrDefault();
 
-            node.SetValue(model.RendaPFDependenteXml?.TotalExterior?.ToString().TreatDecimalValue());
+            var valor = model.RendaPFDependenteXml?.TotalExterior?.ToString().TreatDecimalValue();
+            if (valor != null) node?.SetValue(valor);
         }
         catch (TreatException t)
         {
@@ -178,8 +185,8 @@ public class RendPFService : Singleton<RendPFService>
 
                 docLocal
                     .Descendants().FirstOrDefault(x => x.Name.LocalName == "rendPFDependente")
-                    .Elements().FirstOrDefault(x => x.Attribute("cpf").Value == data.Cpf)
-                    .Elements().FirstOrDefault(x => x.Name.LocalName == "rendimentos")
+                    ?.Elements().FirstOrDefault(x => x.Attribute("cpf")?.Value == data.Cpf)
+                    ?.Elements().FirstOrDefault(x => x.Name.LocalName == "rendimentos")
                     ?.SetAttributeValue("totalExterior", data?.Rendimentos[0]?.TotalExterior);
             });
             
@@ -199,10 +206,11 @@ public class RendPFService : Singleton<RendPFService>
             var node = docLocal
                 .Descendants()
                 .FirstOrDefault(x => x.Name.LocalName == "rendPFDependente")
-                .Attributes("totalOutros")
+                ?.Attributes("totalOutros")
                 .FirstOrDefault();
 
-            node.SetValue(model.RendaPFDependenteXml?.TotalOutros?.ToString().TreatDecimalValue());
+            var valor = model.RendaPFDependenteXml?.TotalOutros?.ToString().TreatDecimalValue();
+            if (valor != null) node?.SetValue(valor);
         }
         catch (TreatException t)
         {
@@ -228,8 +236,8 @@ public class RendPFService : Singleton<RendPFService>
 
                 docLocal
                     .Descendants().FirstOrDefault(x => x.Name.LocalName == "rendPFDependente")
-                    .Elements().FirstOrDefault(x => x.Attribute("cpf").Value == data.Cpf)
-                    .Elements().FirstOrDefault(x => x.Name.LocalName == "rendimentos")
+                    ?.Elements().FirstOrDefault(x => x.Attribute("cpf")?.Value == data.Cpf)
+                    ?.Elements().FirstOrDefault(x => x.Name.LocalName == "rendimentos")
                     ?.SetAttributeValue("totalOutros", data?.Rendimentos[0].TotalOutros);
 
             });
