@@ -38,7 +38,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Model.Bens
 
         public int CalculoTotaisBensInformados()
         {
-            return BensItem.Count();
+            return BensItem?.Count() ?? 0;
         }
     }
 }
