@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -87,6 +88,23 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Tests
             Recalcula(doc);
 
             Assert.Equal("1500,00", Total(doc, "rendPFTitular", "totalAlugueis"));
+        }
+
+        [Fact]
+        public void Totals_keep_their_decimals_on_a_machine_whose_culture_uses_a_decimal_point()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+            try
+            {
+                var doc = Recalcula(Declaracao("pensaoQuadroAuxiliar", "tipoBeneficiario=\"Titular\" valor=\"2000,00\" valorPrevidenciaOficial=\"100,50\""));
+
+                Assert.Equal("100,50", Total(doc, "pensaoQuadroAuxiliar", "totalPrevidenciaOficialTitular"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

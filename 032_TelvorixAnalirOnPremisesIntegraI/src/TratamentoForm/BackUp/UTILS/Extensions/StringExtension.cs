@@ -117,7 +117,7 @@ namespace Telvorix.Analir.OnPremises.Integra.Importacao.Extensions
             if (!string.IsNullOrWhiteSpace(value))
             {
                 resultado = Convert.ToDecimal(value, CultureInfo.GetCultureInfo("pt-BR"));
-                return resultado.ToString();
+                return resultado.ToString(CultureInfo.GetCultureInfo("pt-BR"));
             }
             else
             {
