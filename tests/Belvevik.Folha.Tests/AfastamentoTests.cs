@@ -103,5 +103,21 @@ namespace Belvevik.Folha.Tests
                 Assert.Equal(0, informacao.AvosAcidenteTrabalho);
             }
         }
+
+        [Fact]
+        public void Avos_de_decimo_perdidos_no_afastamento_sem_prorrogacao()
+        {
+            // auxílio-doença de 10/04 a 30/06/2021 numa só ocorrência: a empresa paga 15 dias a partir de 10/04; maio e junho, o INSS
+            using (var gps = Empresa()
+                .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR", new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func,
+                    OcorrenciaCodigo = "15", OcorrenciaInicio = "20210410", OcorrenciaFim = "20210630" })
+                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR", new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func }))
+            {
+                var (_, informacao) = new AfastamentoAppService().AvosDecimoPerdido(new PatronalParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
+                    EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = "202101", CompetenciaFinal = "202112" });
+
+                Assert.Equal(2, informacao.AvosDoenca);
+            }
+        }
     }
 }

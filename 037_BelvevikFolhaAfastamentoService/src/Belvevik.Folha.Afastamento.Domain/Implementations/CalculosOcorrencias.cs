@@ -191,7 +191,7 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
                 anoMesFim = string.IsNullOrWhiteSpace(ocorrci.OcorrenciaFim) ? string.Empty : ocorrci.OcorrenciaFim.Substring(0, 6);
 
                 if (string.Compare(anoMes, comp, StringComparison.InvariantCulture) < 0 ||
-                    string.Compare(anoMesFim, comp, StringComparison.InvariantCulture) < 0)
+                    (!string.IsNullOrWhiteSpace(anoMesFim) && string.Compare(anoMesFim, comp, StringComparison.InvariantCulture) < 0))
                 {
                     var dataInicioOcorrenciaVinculada = ocorrci.OcorrenciaInicio.ConverterFormatoData();
                     var dataFimOcorrenciaVinculada = string.IsNullOrWhiteSpace(ocorrci.OcorrenciaFim) || string.Compare(anoMesFim, comp, StringComparison.InvariantCulture) >= 0 ?
@@ -255,7 +255,8 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
                     return true;
                 }
 
-                retorno = false;
+                if (retorno)
+                    return true;
             }
 
             return retorno;
