@@ -83,6 +83,27 @@ namespace Belvevik.Folha.Tests
         }
 
         [Fact]
+        public void Dias_uteis_de_dois_atestados_no_mes_se_somam()
+        {
+            // 01..05/06/2023 (quinta a segunda, um domingo) e 19..20/06/2023 (segunda e terça)
+            using (var gps = Empresa()
+                .Gravar("GPSFUNC04.BTR", "GPSFUNC04.DIR",
+                    new Func04 { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230601", OcorrenciaFim = "20230605" },
+                    new Func04 { NumeroIdentificacao = "2", EmpresaCodigo = Emp, FuncionarioCodigo = Func, OcorrenciaCodigo = "15", OcorrenciaInicio = "20230619", OcorrenciaFim = "20230620" })
+                .Gravar("GPSFUNC04COMPL.BTR", "GPSFUNC04COMPL.DIR",
+                    new Func04Compl { NumeroIdentificacao = "1", EmpresaCodigo = Emp, FuncionarioCodigo = Func, InssBeneficioConcedido = "0" },
+                    new Func04Compl { NumeroIdentificacao = "2", EmpresaCodigo = Emp, FuncionarioCodigo = Func, InssBeneficioConcedido = "0" }))
+            {
+                var patronal = new AfastamentoAppService().RetornarQtdDiasMes(new PatronalParam { Proemp = gps.Proemp, BelvevikWin = gps.BelvevikWin,
+                    EmpresaCodigo = Emp, FuncionarioCodigo = Func, CompetenciaInicial = "202306", CompetenciaFinal = "202306" }).PatronalInformacao;
+
+                Assert.Equal(7, patronal.TotalDiasAfastamentoMes);
+                Assert.Equal(6, patronal.DiasUteisAfastado);
+                Assert.Equal(1, patronal.DiasNaoUteisAfastado);
+            }
+        }
+
+        [Fact]
         public void Avos_de_decimo_perdidos_nos_meses_pagos_pelo_inss()
         {
             // 01/04 a 30/09/2021 em três ocorrências vinculadas (prorrogadas em 01/07 e 01/09), um só afastamento:

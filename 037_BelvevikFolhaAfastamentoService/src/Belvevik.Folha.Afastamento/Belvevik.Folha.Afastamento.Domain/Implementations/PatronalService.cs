@@ -112,8 +112,8 @@ namespace Belvevik.Folha.Afastamento.Domain.Implementations
                 patronViewModel.AfastamentoAtestado = !possuiBeneficio || patronViewModel.AfastamentoAtestado;
                 patronViewModel.TotalDiasAfastamentoMes += ocorrencia.DiasAfastadoCompetencia; //Apontamento da competência.
 
-                patronViewModel.DiasUteisAfastado = ocorrencia.DiasUteisAfastamento;
-                patronViewModel.DiasNaoUteisAfastado = ocorrencia.DiasNaoUteisAfastamento; //Apontamento da competência.
+                patronViewModel.DiasUteisAfastado += ocorrencia.DiasUteisAfastamento;
+                patronViewModel.DiasNaoUteisAfastado += ocorrencia.DiasNaoUteisAfastamento; //Apontamento da competência.
 
                 if (dataInicio.Date < Entities.Enums.Constantes.MesControleCedido.Date)
                 {
