@@ -79,6 +79,11 @@ namespace Belvevik.Folha.MedidasProvisorias.Domain.Implementations.Mp936.Service
             }
 
             var proOcorrenciaEntity = _iGpsProOcorrencia.GetProOcorrencias(parametros);
+            if (proOcorrenciaEntity == null)
+            {
+                return Enumerable.Empty<GpsFunc04ViewModel>();
+            }
+
             return _iGpsFunc04Repository.GetFunc04PeriodoAquisitivoInicioFimComSuspensao(parametros, proOcorrenciaEntity.OcorrenciaCodigo13);
         }
     }
