@@ -186,7 +186,7 @@ namespace Belvevik.Folha.MedidasProvisorias.Domain.Implementations.Mp936.Resourc
                 if (geraNovoPeriodoFim)
                 {
                     var inicioSuspensao = primeiraSuspensao.OcorrenciaInicio.ConverterFormatoData();
-                    inicioSuspensao = inicioSuspensao.AddDays(1);
+                    inicioSuspensao = inicioSuspensao.AddDays(-1);
                     if (inicioSuspensao.Subtract(mesInicio).Days + 1 >= 15)
                     {
                         totalAvos++;
