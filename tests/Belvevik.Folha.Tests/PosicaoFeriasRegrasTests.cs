@@ -31,5 +31,13 @@ namespace Belvevik.Folha.Tests
 
             Assert.Equal(SituacaoFerias.PerdidoFaltas, situacao);
         }
+
+        [Fact]
+        public void Periodo_com_ferias_ainda_incompleto_fica_a_vencer()
+        {
+            var situacao = new SituacaoAppServiceHandler().RetornarSituacao(new DateTime(2022, 3, 10), new DateTime(2022, 12, 31), 15, 0, false);
+
+            Assert.Equal(SituacaoFerias.AVencer, situacao);
+        }
     }
 }

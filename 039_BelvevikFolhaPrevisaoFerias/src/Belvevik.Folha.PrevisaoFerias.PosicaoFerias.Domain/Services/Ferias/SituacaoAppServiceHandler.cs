@@ -32,7 +32,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Services.Ferias
                                                        double diasPerdido,
                                                        bool perdeuPeriodo)
         {
-            if (saldo > 0)
+            if (saldo > 0 && !perdeuPeriodo && fim.CompareTo(inicio.AddMonths(12).AddDays(-1)) >= 0)
             {
                 return SituacaoFerias.Vencido;
             }
