@@ -82,6 +82,16 @@ namespace Belvevik.Folha.Tests
         }
 
         [Fact]
+        public void Parametro_curto_do_usuario_nao_deduz_faltas_em_horas()
+        {
+            using (var gps = Empresa().Gravar("GPSPARAM.BTR", "GPSPARAM.DIR", new Parametro { UsuarioCodigo = "CURTO", ProgramasParametros = "0000" }))
+            {
+                Assert.False(new FeriasTabelaParametrosRepository(new ContextManager(), new OptionsConcreteBuilder())
+                    .GetIndicadorDeduzFaltasHoras(gps.Proemp, gps.BelvevikWin, "CURTO"));
+            }
+        }
+
+        [Fact]
         public void Posicao_pela_origem_deixa_pendente_o_periodo_mais_antigo_com_saldo()
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("pt-BR");

@@ -54,7 +54,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Infra.Data.Repository
 
             var paramentro = view?.ProgramasParametros ?? string.Empty;
 
-            if (string.IsNullOrEmpty(paramentro))
+            if (string.IsNullOrEmpty(paramentro) || paramentro.Length < 8)
                 return false;
 
             return paramentro.Substring(7, 1) == "1";
