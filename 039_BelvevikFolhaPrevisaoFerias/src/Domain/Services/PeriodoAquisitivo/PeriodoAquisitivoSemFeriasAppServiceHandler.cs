@@ -64,6 +64,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Domain.Services.PeriodoAqu
             }
 
             var periodoAquisitivo = GetPeriodoComSuspensao(diretorioGps, diretorioTemplate, periodoInicio, periodoFim, empresa.CodigoEmpresa, funcionario.FuncionarioCodigo);
+            periodoInicio = periodoAquisitivo.Inicio;
             periodoFim = periodoAquisitivo.Fim;
 
             var periodoFimExibicao = periodoFim > parameter.DataReferencia
