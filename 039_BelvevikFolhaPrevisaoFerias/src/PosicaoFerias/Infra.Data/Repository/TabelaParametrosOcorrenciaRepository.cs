@@ -44,7 +44,7 @@ namespace Belvevik.Folha.PrevisaoFerias.PosicaoFerias.Infra.Data.Repository
                 .Initialize(_iOptionsBuilders.CreateBtrOption(ARQUIVOBTRPROOCORRENCIAS, diretorioGpsUtilizar, diretorioTemplateUtilizar, DICIONARIOTEMPLATEPROOCORRENCIAS), _contextManager)
                     .CreateIfNotExists()
                     .Select<TabelaParametrosOcorrenciaViewModel>()
-                    .Where(o => o.RegistroUnicoCodigo, BtrOperator.Equal, REGISTROCODIGO, FieldDefinition.BtrTimestamp)
+                    .Where(o => o.RegistroUnicoCodigo, BtrOperator.Equal, REGISTROCODIGO, FieldDefinition.BtrVariant)
                     .Get().FirstOrDefault();
         }
     }
