@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using AutoMapper;
 using Belvevik.OnPremises.EContador.Application.Contracts.Mapper;
@@ -149,6 +150,18 @@ namespace Belvevik.OnPremises.EContador.Tests
             Assert.Equal("33", body.Naturalidade);
             Assert.Null(body.FormaDePagamento);
             Assert.Null(body.Sexo);
+        }
+
+        [Fact]
+        public void CadastroBody_DatesOfNowAreTheBrasiliaClock()
+        {
+            var antes = DateTimeOffset.UtcNow.AddSeconds(-1);
+            var body = Criar().RetornarFuncionarioCadastroRequest(new ProempConfig(), new IntegracaoFuncionario { DataAdmissao = DateTime.Today });
+            var vigencia = new Complementare().InicioVigencia;
+            var depois = DateTimeOffset.UtcNow.AddSeconds(1);
+
+            Assert.InRange(DateTimeOffset.Parse(body.EmissaoIdentidade, CultureInfo.InvariantCulture), antes, depois);
+            Assert.InRange(DateTimeOffset.Parse(vigencia, CultureInfo.InvariantCulture), antes, depois);
         }
     }
 

@@ -61,11 +61,11 @@ namespace Belvevik.OnPremises.EContador.Domain.Contracts.ViewModel.Funcionarios
     {
         public string InicioVigencia
         {
-            get { return DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'"); }
+            get { return DateTime.UtcNow.AddHours(-3).ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'"); }
         }
         public string TerminoVigencia
         {
-            get { return DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'"); }
+            get { return DateTime.UtcNow.AddHours(-3).ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'"); }
         }
         public string Entrada
         {

@@ -93,7 +93,7 @@ namespace Belvevik.OnPremises.EContador.Domain.Resources.IntegracaoFuncionarios
          var naturalidade = string.IsNullOrEmpty(funcionario.Naturalidade) ? funcionario.Estado : funcionario.Naturalidade;
          funcionarioJson.Naturalidade = _gapeContadorList.FirstOrDefault(f => f.Tipo == 3 && f.CodigoGap == naturalidade)?.CodigoEContador;
          funcionarioJson.Estado = _gapeContadorList.FirstOrDefault(f => f.Tipo == 3 && f.CodigoGap == funcionario.Estado)?.CodigoEContador;
-         funcionarioJson.EmissaoIdentidade = string.IsNullOrEmpty(funcionarioJson.EmissaoIdentidade) ? DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'") : funcionarioJson.EmissaoIdentidade;
+         funcionarioJson.EmissaoIdentidade = string.IsNullOrEmpty(funcionarioJson.EmissaoIdentidade) ? DateTime.UtcNow.AddHours(-3).ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'") : funcionarioJson.EmissaoIdentidade;
          funcionarioJson.Nacionalidade = funcionario.Nacionalidade != "105" ? "105" : funcionario.Nacionalidade;
          funcionarioJson.Estabilidade = funcionario.DataAdmissao.AddDays(-1).ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'-03:00'");
 
