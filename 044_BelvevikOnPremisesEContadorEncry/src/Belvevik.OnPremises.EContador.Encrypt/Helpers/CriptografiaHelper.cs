@@ -60,7 +60,11 @@ namespace Belvevik.OnPremises.EContador.Encrypt.Helpers
             }
             catch (Exception)
             {
-                return textoNormal;
+                if (string.IsNullOrWhiteSpace(textoNormal))
+                {
+                    return textoNormal;
+                }
+                throw;
             }
         }
         private static string ArrayBytesToHexString(byte[] conteudo)
