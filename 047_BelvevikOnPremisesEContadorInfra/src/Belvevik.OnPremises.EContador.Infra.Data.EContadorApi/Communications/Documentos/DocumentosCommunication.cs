@@ -49,17 +49,19 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.EContadorApi.Communications.D
 
                     if (resultContent.Contains(ResourceEContadorApi.EmpresaNaoEncontrada) || resultContent.Contains(ResourceEContadorApi.MessageRetornoApi))
                     {
-                        return new ApiDocumentosResponse { MensagemErro = resultContent };
+                        resultApiDocumentos = new ApiDocumentosResponse { MensagemErro = resultContent };
+                        return resultApiDocumentos;
                     }
 
-                    resultApiDocumentos = JsonConvert.DeserializeObject<ApiDocumentosResponse>(resultContent);
+                    resultApiDocumentos = JsonConvert.DeserializeObject<ApiDocumentosResponse>(resultContent) ?? new ApiDocumentosResponse();
 
                     return resultApiDocumentos;
                 }
             }
             catch (Exception e)
             {
-                return new ApiDocumentosResponse { MensagemErro = e.Message };
+                resultApiDocumentos = new ApiDocumentosResponse { MensagemErro = e.Message };
+                return resultApiDocumentos;
             }
             finally
             {
