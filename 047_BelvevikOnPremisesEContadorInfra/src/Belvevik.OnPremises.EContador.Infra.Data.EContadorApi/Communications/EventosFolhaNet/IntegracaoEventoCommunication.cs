@@ -72,9 +72,9 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.EContadorApi.Communications.E
 
                     var resultContent = result.Content.ReadAsStringAsync().Result;
 
-                    output = JsonConvert.DeserializeObject<ApiEventosReponse>(resultContent);
+                    output = JsonConvert.DeserializeObject<ApiEventosReponse>(resultContent) ?? new ApiEventosReponse();
 
-                    output.Status = output.Status == 0 ? 200 : output.Status;
+                    output.Status = output.Status == 0 ? (result.IsSuccessStatusCode ? 200 : (int)result.StatusCode) : output.Status;
                     output.Message = output.Status == 200 ? "Integração realizada com sucesso." : output.Message;
 
                     return output;
