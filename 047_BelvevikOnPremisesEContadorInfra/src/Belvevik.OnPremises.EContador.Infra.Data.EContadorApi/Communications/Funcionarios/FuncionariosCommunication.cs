@@ -118,7 +118,7 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.EContadorApi.Communications.F
                     }
                     else
                     {                       
-                        apiResponse = JsonConvert.DeserializeObject<ApiFuncionariosResponse>(resultContent);
+                        apiResponse = JsonConvert.DeserializeObject<ApiFuncionariosResponse>(resultContent) ?? new ApiFuncionariosResponse();
                     }
 
                     output = apiResponse;
