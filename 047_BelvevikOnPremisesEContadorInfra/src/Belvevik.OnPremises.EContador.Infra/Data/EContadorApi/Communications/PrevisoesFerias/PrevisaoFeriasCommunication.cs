@@ -95,7 +95,7 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.EContadorApi.Communications.P
                     var responseAsString = responseMessage.Content.ReadAsStringAsync().Result;
 
                     objRetorno = responseMessage.StatusCode == HttpStatusCode.OK
-                        ? JsonConvert.DeserializeObject<ApiPrevisaoFeriasResponse>(responseAsString)
+                        ? JsonConvert.DeserializeObject<ApiPrevisaoFeriasResponse>(responseAsString) ?? new ApiPrevisaoFeriasResponse()
                         : new ApiPrevisaoFeriasResponse
                         { Status = responseMessage.StatusCode.ToString(), MensagemError = responseAsString };
 
