@@ -65,7 +65,7 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.Pervasive
         {
             var sql = new StringBuilder();
 
-            sql.Append(" select CodigoEmpresa ");
+            sql.Append(" select p.UsuarioId ");
             sql.Append(" from belvevikecont.PermissaoEmp p ");
             sql.Append(" INNER JOIN belvevikecont.usuario e on e.UsuarioId = p.UsuarioId ");           
             sql.Append(" WHERE p.CodigoEmpresa = ?");
