@@ -180,7 +180,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
 			fields.OrderBy(o => o.Order).ToList().ForEach(field =>
 		   {
 			   var prop = typeEntity.GetProperty(field.Field.Trim());
-			   if (prop != null)
+			   if (prop != null && field.Position - 1 + field.Size <= len)
 			   {
 				   string value = prop.ConvertValueToString(prop.GetValue(entity));
 				   if (value.Length > field.Size)
@@ -216,7 +216,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
 			fields.OrderBy(o => o.Order).ToList().ForEach(field =>
 			{
 				var up = updateValues.FirstOrDefault(u => u.Field.Field.Trim() == field.Field.Trim());
-				if (up != null)
+				if (up != null && field.Position - 1 + field.Size <= len)
 				{
 					string value = up.Value;
 					if (value.Length > field.Size)
