@@ -45,9 +45,9 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
             {
                 if (containsPassword)
                 {
-                    password = cs
-                        .SkipWhile(p => p != "-s")
-                        .FirstOrDefault(p => p != "-s");
+                    password = files
+                        .SkipWhile(p => p.ToLower(CultureInfo.InstalledUICulture) != "-s")
+                        .FirstOrDefault(p => p.ToLower(CultureInfo.InstalledUICulture) != "-s");
                 }
 
                 if (string.IsNullOrEmpty(password))
