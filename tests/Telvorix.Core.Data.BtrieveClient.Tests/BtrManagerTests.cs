@@ -160,6 +160,18 @@ namespace Telvorix.Core.Data.BtrieveClient.Tests
         }
 
         [Fact]
+        public void Update_builder_cuts_a_value_longer_than_the_field()
+        {
+            var manager = Seed();
+
+            manager.Update<Funcionario>().OnSet(f => f.Nome).Even("BEATRIZ DE SOUZA MOREIRA")
+                .Where(f => f.Codigo, BtrOperator.Equal, "00002").Execute();
+
+            var found = manager.Select<Funcionario>(FileName).Where(f => f.Codigo, BtrOperator.Equal, "00002").Get();
+            Assert.Equal(new[] { "BEATRIZ DE SOUZA MOR:2500:N" }, found.Select(f => $"{f.Nome}:{f.Salario}:{f.Ativo}"));
+        }
+
+        [Fact]
         public void Rollback_undoes_the_writes_of_the_transaction()
         {
             var manager = Seed();

@@ -254,6 +254,9 @@ namespace Telvorix.Core.Data.BtrieveClient
                                 break;
                         }
 
+                        if (value.Length > updateValue.Field.Size)
+                            value = value.Substring(0, updateValue.Field.Size);
+
                         buffer = buffer.Remove(updateValue.Field.Position - 1, updateValue.Field.Size).Insert(updateValue.Field.Position - 1, value);
                     }
 
@@ -360,6 +363,9 @@ namespace Telvorix.Core.Data.BtrieveClient
                                     break;
                             }
 
+                            if (value.Length > updateValue.Field.Size)
+                                value = value.Substring(0, updateValue.Field.Size);
+
                             buffer =
                                 buffer.Remove((int) updateValue.Field.Position - 1, (int) updateValue.Field.Size)
                                     .Insert((int) updateValue.Field.Position - 1, value);
@@ -400,7 +406,7 @@ namespace Telvorix.Core.Data.BtrieveClient
 
         public void Save<TEntity>(string fileName, string path, params TEntity[] entities) where TEntity : class, new()
         {
-            Save(new[] {fileName, _options.FileName}, path, entities);
+            Save(new[] {fileName}, path, entities);
         }
 
         public void Save<TEntity>(string[] fileNames, string path, params TEntity[] entities) where TEntity : class, new()
