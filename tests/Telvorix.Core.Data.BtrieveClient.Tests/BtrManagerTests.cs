@@ -122,6 +122,16 @@ namespace Telvorix.Core.Data.BtrieveClient.Tests
         }
 
         [Fact]
+        public void Save_of_a_key_that_exists_throws_the_engine_status()
+        {
+            var manager = Seed();
+
+            var error = Assert.Throws<BtrException>(() => manager.Save(F("001", "00001", "ANA", 1500, "S")));
+
+            Assert.Equal(BtrStatus.DuplicateKeyValue, error.Status);
+        }
+
+        [Fact]
         public void Update_and_remove_by_key()
         {
             var manager = Seed();

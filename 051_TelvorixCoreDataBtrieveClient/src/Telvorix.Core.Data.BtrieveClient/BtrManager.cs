@@ -419,8 +419,14 @@ namespace Telvorix.Core.Data.BtrieveClient
                 var file = Filter(fileName);                
                 var btrKeyFull = $"{path}/{fileName}";
                 var context = GetContext(btrKeyFull, file);
-                BtrContext.Save(context, entities, (entity, length) => file.Fields.Convert(entity, length));
-                SetContext(btrKeyFull, context);
+                try
+                {
+                    BtrContext.Save(context, entities, (entity, length) => file.Fields.Convert(entity, length));
+                }
+                finally
+                {
+                    SetContext(btrKeyFull, context);
+                }
             }
         }
         

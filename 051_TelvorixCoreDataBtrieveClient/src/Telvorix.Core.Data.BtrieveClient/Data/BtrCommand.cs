@@ -160,7 +160,10 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
 
             Parallel.ForEach(getBuffers.Invoke(bufferLength), (buffer, loopState) =>
                                    {
-                                       BtrStatus btrStatus = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Insert, _position, Encoding.Default.GetBytes(buffer), ref bufferLength, new byte[255], 255, 0);
+                                       ushort length = bufferLength;
+                                       BtrStatus btrStatus;
+                                       lock (_position)
+                                           btrStatus = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Insert, _position, Encoding.Default.GetBytes(buffer), ref length, new byte[255], 255, 0);
 
                                        if (btrStatus != BtrStatus.None)
                                        {
@@ -168,6 +171,9 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                                            loopState.Break();
                                        }
                                    });
+
+            if (status != BtrStatus.None)
+                throw new BtrException(status);
         }
 
         public UpdateResult Update(IEnumerable<string> keys, Func<string, string> createBuffer)
@@ -194,6 +200,8 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
 
                 string json = createBuffer.Invoke(btrRecordBuffer.DocDescPlural);
                 buffer = Encoding.Default.GetBytes(json);
+                if (buffer.Length < bufferLength)
+                    Array.Resize(ref buffer, bufferLength);
 
                 status = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Update, _position, buffer,
                     ref bufferLength, new byte[255], (short)key.Length, _keyNumber);
@@ -351,7 +359,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                 if (localKey != _key.Trim())
                     yield break;
 
-                yield return dataBuffer;
+                yield return (byte[])dataBuffer.Clone();
 
                 total++;
                 if (total == _top)
