@@ -33,11 +33,13 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
                     {
                         //Convert left item to binayExpresion
                         binaryExpression = binaryExpression.Left as BinaryExpression;
+                        if (binaryExpression == null) break;
 
                         ExpressionType nodeType = binaryExpression.NodeType;
 
                         //get last binary
-                        yield return new Filters { Right = binaryExpression.Right.GetName(LambdaPosition.Right), Left = binaryExpression.Right.GetName(LambdaPosition.Left) };
+                        Expression current = nodeType == ExpressionType.AndAlso ? binaryExpression.Right : binaryExpression;
+                        yield return new Filters { Right = current.GetName(LambdaPosition.Right), Left = current.GetName(LambdaPosition.Left) };
 
                         if (nodeType != ExpressionType.AndAlso || !(binaryExpression.Left is BinaryExpression)) break;
                     }
