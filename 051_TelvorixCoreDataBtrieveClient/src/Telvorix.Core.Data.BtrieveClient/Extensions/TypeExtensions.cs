@@ -156,17 +156,17 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
                     ulong.TryParse(value, out ullidcd);
                     return ullidcd;
                 case TypeCode.Single:
-                    value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
+                    value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                     float flpwastatus;
                     float.TryParse(value, out flpwastatus);
                     return flpwastatus;
                 case TypeCode.Double:
-                    value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
+                    value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                     double ddcidcd;
                     double.TryParse(value, out ddcidcd);
                     return ddcidcd;
                 case TypeCode.Decimal:
-                    value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
+                    value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                     decimal dcpwastatus;
                     decimal.TryParse(value, out dcpwastatus);
                     return dcpwastatus;
