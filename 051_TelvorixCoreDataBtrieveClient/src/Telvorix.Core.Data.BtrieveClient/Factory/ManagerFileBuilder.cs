@@ -15,7 +15,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
         #region Campos
 
         private static readonly ConcurrentDictionary<string, BtrFile> _fields;
-        private readonly ConcurrentDictionary<Type, BtrField[]> _allFields;
+        private readonly ConcurrentDictionary<Tuple<Type, BtrFile>, BtrField[]> _allFields;
         private readonly XmlSerializerHelper _xmlSerializer;
 
         #endregion
@@ -36,7 +36,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
             Options = options;
 
             _xmlSerializer = new XmlSerializerHelper(pass);
-            _allFields = new ConcurrentDictionary<Type, BtrField[]>();
+            _allFields = new ConcurrentDictionary<Tuple<Type, BtrFile>, BtrField[]>();
         }
 
         public static ManagerFileBuilder Init(BtrOptions options, string pass) => new ManagerFileBuilder(options, pass);
@@ -61,12 +61,12 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
         public BtrFile Filter(string fileName, string template) => Recover(template ?? fileName);
 
         internal BtrField[] Selected<TEntity>(BtrFile file) where TEntity : class, new() =>
-            _allFields.GetOrAdd(typeof(TEntity),
+            _allFields.GetOrAdd(Tuple.Create(typeof(TEntity), file),
                 type => file.Fields.Selected<TEntity>());
 
         internal IEnumerable<BtrField> Selected<TEntity>(BtrFile file,
             IEnumerable<Expression<Func<TEntity, object>>> properties) where TEntity : class, new() => _allFields
-            .GetOrAdd(typeof(TEntity),
+            .GetOrAdd(Tuple.Create(typeof(TEntity), file),
                 type => file.Fields.Selected<TEntity>()).Filter(properties);
 
         #endregion
