@@ -160,6 +160,18 @@ namespace Telvorix.Core.Data.BtrieveClient.Tests
         }
 
         [Fact]
+        public void Update_query_fills_the_set_placeholders_before_the_where_ones()
+        {
+            var manager = Seed();
+
+            var result = manager.ExecuteNonQuery("update FUNC.BTR set Nome=? where Codigo=?;", "BEATRIZ", "00002");
+
+            Assert.Equal(new[] { "00100002" }, result.Success);
+            var found = manager.Select<Funcionario>(FileName).Where(f => f.Codigo, BtrOperator.Equal, "00002").Get();
+            Assert.Equal(new[] { "BEATRIZ:2500" }, found.Select(f => $"{f.Nome}:{f.Salario}"));
+        }
+
+        [Fact]
         public void A_file_that_does_not_exist_answers_file_not_found()
         {
             var manager = BtrManager.Initialize(new BtrOptions { FileName = "NONE.BTR", Path = _dir, PathConfig = _dir, Template = Template }, _context);

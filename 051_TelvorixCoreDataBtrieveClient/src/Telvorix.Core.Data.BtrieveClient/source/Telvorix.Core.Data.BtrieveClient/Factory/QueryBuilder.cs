@@ -115,7 +115,10 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
 					return this._remove(this._builder.SetFileName(this.FileName).SetCondition(this.Conditions()));
 
 				case QueryType.Update:
-					return this._update(this._builder.SetFileName(this.FileName).SetCondition(this.Conditions()), this.UpdateValues());
+				{
+					var updateValues = this.UpdateValues();
+					return this._update(this._builder.SetFileName(this.FileName).SetCondition(this.Conditions()), updateValues);
+				}
 
 				case QueryType.Insert:
 					return this._insert(this._builder.SetFileName(this.FileName), this.InsertValues());
@@ -214,7 +217,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
 
 
 			var result = File.Fields
-				.Join(itens, f => f.Field, v => v, (f, v) => f)
+				.Join(itens, f => f.Field.Trim(), v => v, (f, v) => f)
 				.ToArray();
 
 			return result;
