@@ -72,6 +72,8 @@ namespace Telvorix.Core.Data.Contracts.Composition
 
                 var method = prop.SetMethod;
 
+                if (method == null) continue;
+
                 var instance = Expression.Parameter(_type, "x");
                 var value = Expression.Parameter(prop.PropertyType, "y");
 
