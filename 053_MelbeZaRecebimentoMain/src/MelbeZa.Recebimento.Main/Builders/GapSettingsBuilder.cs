@@ -33,7 +33,7 @@ namespace Telvorix.Core.Gap.Initiate.Builders
                 .ToList()
                 .ForEach(item => item.Property.SetValue(setting, item.Value));
 
-            setting.Command = args[0];
+            setting.Command = setting.Command ?? args[0];
 
             setting.ConnectionString = setting.CreateConnectionString(setting.ProEmp + "BNL");
             setting.ProEmpConnectionString = setting.CreateConnectionString(setting.ProEmp ?? "");
