@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using IdentityModel;
 using IdentityModel.Client;
 using Telvorix.AnalirLight.Contracts.Security;
 
@@ -13,6 +14,7 @@ namespace Telvorix.AnalirLight.Security
     {
         private static readonly Tuple<string, string> NotAuthorised = Tuple.Create<string, string>(null, null);
         private readonly ITokenProvider _tokenProvider;
+        private string _state;
 
         public AuthProvider(ITokenProvider tokenProvider)
         {
@@ -21,18 +23,24 @@ namespace Telvorix.AnalirLight.Security
 
         public Task<string> GetAuthUriAsync()
         {
+            _state = CryptoRandom.CreateUniqueId();
             return Task.FromResult(new RequestUrl(ClientApp.AuthorizeEndpoint).CreateAuthorizeUrl(
                 clientId: ClientApp.CLIENT_ID,
                 responseType: "code",
                 scope: ClientApp.SCOPE,
-                redirectUri: ClientApp.REDIRECT_URI));
+                redirectUri: ClientApp.REDIRECT_URI,
+                state: _state));
         }
 
         /// <returns>(refresh token, access token), both null when the redirect brings no usable code</returns>
         public async Task<Tuple<string, string>> IsAuthorisedUserAsync(string uri)
         {
             var authorizeResponse = new AuthorizeResponse(uri);
+            var expectedState = _state;
+            _state = null;
             if (authorizeResponse.IsError || string.IsNullOrEmpty(authorizeResponse.Code))
+                return NotAuthorised;
+            if (string.IsNullOrEmpty(expectedState) || authorizeResponse.State != expectedState)
                 return NotAuthorised;
 
             var tokens = await _tokenProvider.ExchangeCodeForRefreshAndAccessTokensAsync(authorizeResponse);
