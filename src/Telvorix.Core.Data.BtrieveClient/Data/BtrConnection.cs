@@ -82,7 +82,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
         public string GetStat(short keyNumber, string key)
         {
             Position(key, keyNumber, out var keyBuffer);
-            return Encoding.ASCII.GetString(keyBuffer, 0, (key ?? string.Empty).Length);
+            return Encoding.Default.GetString(keyBuffer).TrimEnd('\0');
         }
 
         public void SetOwner(string owner)

@@ -281,7 +281,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
             BtrStatus status;
             do
             {
-                byte[] keyBuffer = Encoding.ASCII.GetBytes(_key);
+                byte[] keyBuffer = Encoding.Default.GetBytes(_key);
                 byte[] rdBuffer = new byte[bufferLength];
 
                 dataBuffer.CopyTo(rdBuffer, 0);
@@ -305,7 +305,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                 ////faz a leitura reset o filtro
                 if (LocalStatus.Contains(status) && actual > 0)
                 {
-                    _key = Encoding.ASCII.GetString(keyBuffer);
+                    _key = Encoding.Default.GetString(keyBuffer);
                     yield return rdBuffer;
                 }
 
@@ -346,7 +346,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
             var dataBuffer = new byte[bufferLength];
             var keyBuffer = new byte[255];
 
-            Encoding.ASCII.GetBytes(_key).CopyTo(keyBuffer, 0);
+            Encoding.Default.GetBytes(_key).CopyTo(keyBuffer, 0);
 
             BtrStatus status = BtrInteropServices.BTRCALL((short)step_first, _position, dataBuffer, ref bufferLength, keyBuffer, (short)keyBuffer.Length, _keyNumber);
 
@@ -365,7 +365,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                 if (total == _top)
                     yield break;
 
-                Encoding.ASCII.GetBytes(localKey).CopyTo(keyBuffer, 0);
+                Encoding.Default.GetBytes(localKey).CopyTo(keyBuffer, 0);
                 status = BtrInteropServices.BTRCALL((short)step_next, _position, dataBuffer, ref bufferLength, keyBuffer, (short)keyBuffer.Length, _keyNumber);
             }
         }
