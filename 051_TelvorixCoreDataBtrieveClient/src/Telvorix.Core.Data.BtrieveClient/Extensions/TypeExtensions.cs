@@ -39,11 +39,11 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
 
             if (convertType.IsEnum)
             {
-                int resut;
-                if (int.TryParse(value, out resut))
+                int number;
+                if (int.TryParse(value, out number))
                     return Enum.Parse(convertType, value);
 
-                return Enum.ToObject(convertType, resut);
+                return Enum.ToObject(convertType, number);
             }
 
             if (convertType == typeof(Guid))
@@ -123,53 +123,53 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
                 case TypeCode.Char:
                     return value.FirstOrDefault();
                 case TypeCode.SByte:
-                    sbyte reSByte;
-                    return sbyte.TryParse(value, out reSByte) ? reSByte : 0;
+                    sbyte sbyteValue;
+                    return sbyte.TryParse(value, out sbyteValue) ? sbyteValue : 0;
                 case TypeCode.Int16:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
-                    short rushort;
-                    short.TryParse(value, out rushort);
-                    return rushort;
+                    short shortValue;
+                    short.TryParse(value, out shortValue);
+                    return shortValue;
                 case TypeCode.UInt16:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
-                    ushort uController;
-                    ushort.TryParse(value, out uController);
-                    return uController;
+                    ushort ushortValue;
+                    ushort.TryParse(value, out ushortValue);
+                    return ushortValue;
                 case TypeCode.Int32:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
-                    int iController;
-                    int.TryParse(value, out iController);
-                    return iController;
+                    int intValue;
+                    int.TryParse(value, out intValue);
+                    return intValue;
                 case TypeCode.UInt32:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
-                    uint uiController;
-                    uint.TryParse(value, out uiController);
-                    return uiController;
+                    uint uintValue;
+                    uint.TryParse(value, out uintValue);
+                    return uintValue;
                 case TypeCode.Int64:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
-                    long llridcd;
-                    long.TryParse(value, out llridcd);
-                    return llridcd;
+                    long longValue;
+                    long.TryParse(value, out longValue);
+                    return longValue;
                 case TypeCode.UInt64:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", ",");
-                    ulong ullidcd;
-                    ulong.TryParse(value, out ullidcd);
-                    return ullidcd;
+                    ulong ulongValue;
+                    ulong.TryParse(value, out ulongValue);
+                    return ulongValue;
                 case TypeCode.Single:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-                    float flpwastatus;
-                    float.TryParse(value, out flpwastatus);
-                    return flpwastatus;
+                    float floatValue;
+                    float.TryParse(value, out floatValue);
+                    return floatValue;
                 case TypeCode.Double:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-                    double ddcidcd;
-                    double.TryParse(value, out ddcidcd);
-                    return ddcidcd;
+                    double doubleValue;
+                    double.TryParse(value, out doubleValue);
+                    return doubleValue;
                 case TypeCode.Decimal:
                     value = string.IsNullOrEmpty(value) ? "0" : value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
-                    decimal dcpwastatus;
-                    decimal.TryParse(value, out dcpwastatus);
-                    return dcpwastatus;
+                    decimal decimalValue;
+                    decimal.TryParse(value, out decimalValue);
+                    return decimalValue;
                 case TypeCode.DateTime:
 
                     if (!string.IsNullOrEmpty(field.Format))
