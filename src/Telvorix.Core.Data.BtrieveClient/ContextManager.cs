@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using Telvorix.Core.Data.BtrieveClient.Config;
 using Telvorix.Core.Data.BtrieveClient.Contratcts;
 using Telvorix.Core.Data.BtrieveClient.Contratcts.Enums;
 using Telvorix.Core.Data.BtrieveClient.Data;
@@ -57,7 +58,7 @@ namespace Telvorix.Core.Data.BtrieveClient
         private static void Call(Function function)
         {
             ushort length = 0;
-            var status = BtrInteropServices.BTRCALL((short)function, new byte[128], new byte[0], ref length, new byte[255], 0, 0);
+            var status = BtrInteropServices.BTRCALL((short)function, new byte[128], new byte[0], ref length, new byte[BtrConstants.KeyBufferLen], 0, 0);
             if (status != BtrStatus.None)
                 throw new BtrException(status);
         }
