@@ -37,12 +37,12 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.Btrieve
                     Template = "GPSJORNSEMANAL.DIR"
                 };
 
-                var gpsJornSemanalRecord = ((ISearchBuilder<GpsJornSemanalModel>)BtrManager
+                var gpsJornSemanalRecord = BtrManager
                     .Initialize(gpsJornSemanalOpcoes, _contextManager)
                     .CreateIfNotExists(gpsJornSemanalOpcoes.FileName)
                     .Select<GpsJornSemanalModel>(gpsJornSemanalOpcoes.FileName)
                     .Where(w => w.EmpresaCodigo, BtrOperator.Equal, empresaCodigo, FieldDefinition.Binary)
-                    .And(a => a.JornadaCodigo, BtrOperator.Equal, jornadaCodigo, FieldDefinition.Binary))
+                    .And(a => a.JornadaCodigo, BtrOperator.Equal, jornadaCodigo, FieldDefinition.Binary)
                     .Get(record =>
                     {
                         if (string.IsNullOrEmpty(record.HorariosSegunda))
@@ -60,11 +60,11 @@ namespace Belvevik.OnPremises.EContador.Infra.Data.Btrieve
                                 Template = "GPSHORAR.DIR"
                             };
 
-                            var gpsHorarRecord = ((ISearchBuilder<GpsJornSemanalModel>)BtrManager
+                            var gpsHorarRecord = BtrManager
                                 .Initialize(gpsHorarOpcoes, _contextManager)
                                 .CreateIfNotExists(gpsHorarOpcoes.FileName)
                                 .Select<GpsJornSemanalModel>(gpsHorarOpcoes.FileName)
-                                .Where(w => w.HorarioCodigo, BtrOperator.Equal, record.HorariosSegunda, FieldDefinition.Binary))
+                                .Where(w => w.HorarioCodigo, BtrOperator.Equal, record.HorariosSegunda, FieldDefinition.Binary)
                                 .Get().FirstOrDefault() ?? new GpsJornSemanalModel();
 
                             record.HorarioCodigo = gpsHorarRecord.HorarioCodigo;
