@@ -87,7 +87,7 @@ namespace Telvorix.Integra.Local.Health.Tests
             Assert.Contains("telvorix-integra-messages-200002", databases);
             Assert.Contains(current, databases);
             Assert.Contains($"telvorix-integra-queue-{queue}", databases);
-            Assert.Equal(0, (int)Get($"telvorix-integra-queue-{queue}/_design/QUEUE/_view/_default?reduce=true")["rows"].Sum(row => (int)row["value"]));
+            Assert.Equal(0, Get($"telvorix-integra-queue-{queue}/_design/QUEUE/_view/_default?reduce=true")["rows"].Sum(row => (int)row["value"]));
         }
 
         /// <summary>The agent's passes as its loop makes them: the first one only waits.</summary>
