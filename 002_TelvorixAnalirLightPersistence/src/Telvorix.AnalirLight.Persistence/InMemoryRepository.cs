@@ -48,7 +48,7 @@ namespace Telvorix.AnalirLight.Persistence
             {
                 var Repository = this.repo[key: repoValue] as List<T>;
                 if (Repository != null)
-                    return Repository.FirstOrDefault(predicate: a => ((BaseEntity)a).Id == id);
+                    return Repository.FirstOrDefault(predicate: a => a.Id == id);
 
                 return default(T);
             }
@@ -124,7 +124,7 @@ namespace Telvorix.AnalirLight.Persistence
 
                 return data.Provider.CreateQuery<T>(expression: exp).ToList();
             }
-            return repository as List<T>;
+            return repository;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Telvorix.AnalirLight.Persistence
 
             var Repository = this.repo[key: repoValue] as List<T>;
             if (Repository != null)
-                Repository.RemoveAll(match: i => ((BaseEntity)i).Id == id);
+                Repository.RemoveAll(match: i => i.Id == id);
 
             this.SyncChangesFromMemToDb<T>();
         }

@@ -367,8 +367,8 @@ namespace Telvorix.Core.Data.BtrieveClient
                                 value = value.Substring(0, updateValue.Field.Size);
 
                             buffer =
-                                buffer.Remove((int) updateValue.Field.Position - 1, (int) updateValue.Field.Size)
-                                    .Insert((int) updateValue.Field.Position - 1, value);
+                                buffer.Remove(updateValue.Field.Position - 1, updateValue.Field.Size)
+                                    .Insert(updateValue.Field.Position - 1, value);
                         }
 
                         return buffer;

@@ -126,8 +126,8 @@ namespace Telvorix.Integra.Local.Infra.Data.Message {
             where TIndexDef : MessageQueryIndexDefVM
             where TPropertyIndexDef : MessageQueryPropertyIndexDefVM
             where TPropertiesVM : MessageQueryPropertyVM<TPropertyIndexDef> {
-            var values = query.Properties.Select(p => (string)JsonConvert.SerializeObject(p.StartValue)).ToArray();
-            var endValues = query.Properties.Select(p => (string)JsonConvert.SerializeObject(p.EndValue)).ToArray();
+            var values = query.Properties.Select(p => JsonConvert.SerializeObject(p.StartValue)).ToArray();
+            var endValues = query.Properties.Select(p => JsonConvert.SerializeObject(p.EndValue)).ToArray();
             var filter = $"[{string.Join(",", values.Select(value => HttpUtility.UrlEncode(value)))}]";
             string queryString;
             if (query.UseInterval) {
@@ -191,7 +191,7 @@ namespace Telvorix.Integra.Local.Infra.Data.Message {
             where TIndexDef : MessageQueryIndexDefVM
             where TPropertyIndexDef : MessageQueryPropertyIndexDefVM
             where TPropertiesVM : MessageQueryPropertyVM<TPropertyIndexDef> {
-            var properties = query.Properties.Select(p => new { PropertyName = GetKeyPropertyName(p.IndexDef.PropertyName), DefaultValue = (string)JsonConvert.SerializeObject(p.IndexDef.DefaultValue) });
+            var properties = query.Properties.Select(p => new { PropertyName = GetKeyPropertyName(p.IndexDef.PropertyName), DefaultValue = JsonConvert.SerializeObject(p.IndexDef.DefaultValue) });
             return string.Join(",", properties.Select(p => $"getKeyValue({p.PropertyName},{p.DefaultValue})"));
         }
 

@@ -192,7 +192,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                 status = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.GetEqual, _position, ref btrRecordBuffer,
                     ref btrRecordBufferSize, key.ToCharArray(), (short)key.Length, _keyNumber);
 
-                if ((short)status != 0)
+                if (status != 0)
                 {
                     updateResult.AddError(new BtrException(status), key);
                     continue;
@@ -206,7 +206,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                 status = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Update, _position, buffer,
                     ref bufferLength, new byte[255], (short)key.Length, _keyNumber);
 
-                if ((short)status != 0)
+                if (status != 0)
                 {
                     if (!wasteBtrStatus.Any(s => status == s))
                     {
@@ -238,7 +238,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                 status = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.GetEqual, _position,
                     ref btrRecordBuffer, ref btrRecordBufferSize, key.ToCharArray(), (short)key.Length, _keyNumber);
 
-                if ((short)status != 0)
+                if (status != 0)
                 {
                     updateResult.AddError(new BtrException(status), key);
                     continue;
@@ -246,13 +246,13 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
 
                 status = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Delete, _position, new byte[0], ref bufferLength, new byte[0], 0, _keyNumber);
 
-                if ((short)status == 0)
+                if (status == 0)
                 {
                     updateResult.AddSuccess(key);
                     continue;
                 }
 
-                if ((short)status != 0)
+                if (status != 0)
                 {
                     if (!wasteBtrStatus.Any(s => status == s))
                     {

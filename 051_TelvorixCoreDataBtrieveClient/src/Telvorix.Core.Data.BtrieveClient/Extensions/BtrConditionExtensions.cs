@@ -28,7 +28,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
                     
                     var condition =conditions.FirstOrDefault(c1=>c1.Field.FieldName == f.FieldName); 
                     if(condition == null)
-                        return new string(' ',(int)f.Size);
+                        return new string(' ',f.Size);
                     return condition.Valor;
                 }))
                     yield return item;

@@ -189,10 +189,10 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
         private static string GetPadding(this BtrField field, string value)
         {
             if (field.Pad == PadPosition.Left)
-                return value.PadLeft((int)field.Size, field.PaddingChar);
+                return value.PadLeft(field.Size, field.PaddingChar);
 
             if (field.Pad == PadPosition.Right)
-                return value.PadRight((int)field.Size, field.PaddingChar);
+                return value.PadRight(field.Size, field.PaddingChar);
 
             return value;
         }
