@@ -7,6 +7,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
 	using System.Reflection;
 	using System.Text;
 	using System.Text.RegularExpressions;
+	using Config;
 	using Metadata;
 	using Metadata.Enums;
 	using Metadata.Mapping;
@@ -82,7 +83,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Extensions
 
 			tamanhoBufferTotal = tamanhoBufferHeader > tamanhoBufferRetorno ? tamanhoBufferHeader : tamanhoBufferRetorno;
 
-			if (tamanhoBufferTotal > 32767)
+			if (tamanhoBufferTotal > BtrConstants.MaxSize)
 			{
 				qtdeReg = (ushort)(32765 / tamanhoBuffer);
 				tamanhoBufferRetorno = (uint)(2 + qtdeReg * tamanhoBuffer);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
+using Telvorix.Core.Data.BtrieveClient.Config;
 using Telvorix.Core.Data.BtrieveClient.Contratcts;
 using Telvorix.Core.Data.BtrieveClient.Contratcts.Enums;
 using Telvorix.Core.Data.BtrieveClient.Extensions;
@@ -163,7 +164,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                                        ushort length = bufferLength;
                                        BtrStatus btrStatus;
                                        lock (_position)
-                                           btrStatus = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Insert, _position, Encoding.Default.GetBytes(buffer), ref length, new byte[255], 255, 0);
+                                           btrStatus = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Insert, _position, Encoding.Default.GetBytes(buffer), ref length, new byte[BtrConstants.KeyBufferLen], BtrConstants.KeyBufferLen, 0);
 
                                        if (btrStatus != BtrStatus.None)
                                        {
@@ -204,7 +205,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                     Array.Resize(ref buffer, bufferLength);
 
                 status = BtrInteropServices.BTRCALL((short)BtrieveTypes.Function.Update, _position, buffer,
-                    ref bufferLength, new byte[255], (short)key.Length, _keyNumber);
+                    ref bufferLength, new byte[BtrConstants.KeyBufferLen], (short)key.Length, _keyNumber);
 
                 if (status != 0)
                 {
@@ -344,7 +345,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
 
             int total = 0;
             var dataBuffer = new byte[bufferLength];
-            var keyBuffer = new byte[255];
+            var keyBuffer = new byte[BtrConstants.KeyBufferLen];
 
             Encoding.Default.GetBytes(_key).CopyTo(keyBuffer, 0);
 
