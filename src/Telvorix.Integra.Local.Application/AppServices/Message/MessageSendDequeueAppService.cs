@@ -69,6 +69,11 @@ namespace Telvorix.Integra.Local.Application.AppServices.Message
                     bool stillLoggedIn = await CheckLogin(viewModel).ConfigureAwait(false);
                     if (!stillLoggedIn)
                     {
+                        //Devolve à fila os itens já retirados dos bancos seguintes, ainda não enviados
+                        foreach (MessageSendQueueDataModel pending in gGroup.SkipWhile(g => g.Key != cDatabaseName).Skip(1).SelectMany(g => g))
+                        {
+                            await _busHandler.SendCommand(new MessageSendEnqueueCommand(new MessageSendEnqueueModel { Message = new MessageModel { Id = pending.Id, Database = pending.Database, Queued = true } })).ConfigureAwait(false);
+                        }
                         return;
                     }
                 }
