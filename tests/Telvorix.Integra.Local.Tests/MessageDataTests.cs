@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telvorix.Core.Data.Compression.Contracts;
+using Telvorix.Core.Data.CouchDB.Contracts;
 using Telvorix.Integra.Local.Application.Contracts.ViewModel;
 using Telvorix.Integra.Local.Application.Contracts.ViewModel.MessageQuery.List;
 using Telvorix.Integra.Local.Domain.Contracts.Model;
@@ -68,6 +69,26 @@ namespace Telvorix.Integra.Local.Tests
             Assert.Equal(2, ItemCount(queue));
             Assert.Equal(new[] { "2", "3" }, Drain(queue));
             Assert.Equal(0, ItemCount(queue));
+        }
+
+        [Fact]
+        public async Task AReadOfAQueueWhoseDatabaseWasDeletedAndTheNoticeOfItsRecreationBothFinish()
+        {
+            var queue = "send-recreated" + Guid.NewGuid().ToString("N");
+            var database = "telvorix-integra-queue-" + queue;
+            await _integra.Get<IIntegraQueueRepository>().AddMessageAsync(queue, "1");
+            Assert.Equal("1", Dequeue(queue));
+
+            // Health's purge deletes the queue database; the read meets the 404, waits and recreates it, while the
+            // notice that the database was created reaches the same process.
+            await _integra.Get<ICouchDBContext>().DeleteDatabaseAsync(database);
+            var read = Task.Run(() => Dequeue(queue));
+            await Task.Delay(500);
+            var notice = Task.Run(() => _integra.Query.SendQuery<QueueDatabaseMarkCacheForUpdateModel, bool>(new QueueDatabaseMarkCacheForUpdateModel { Database = database }));
+
+            var both = Task.WhenAll(read, notice);
+            Assert.Same(both, await Task.WhenAny(both, Task.Delay(TimeSpan.FromSeconds(20))));
+            Assert.Null(read.Result);
         }
 
         [Fact]

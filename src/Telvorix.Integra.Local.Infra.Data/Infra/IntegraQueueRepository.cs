@@ -126,8 +126,8 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             {
                 _queueInfoQueryUseCache = false;
             }
-            lock (_tryInitializeLastSeqLock.GetOrAdd(query.Database, _ => new object()))
             lock (_getMessageLastSeqLock.GetOrAdd(query.Database, _ => new object()))
+            lock (_tryInitializeLastSeqLock.GetOrAdd(query.Database, _ => new object()))
             {
                 lock (_initializedLastSeq) { _initializedLastSeq.Remove(query.Database); }
                 lock (_lastSeq) { _lastSeq.Remove(query.Database); }
@@ -166,9 +166,9 @@ namespace Telvorix.Integra.Local.Infra.Data.Infra
             DatabaseReadyForRecreationResult recreationDecision = await VerifyDatabaseReadyForRecreation(dataBase, purgeQueuesMinimalMBSize).ConfigureAwait(false);
             if (recreationDecision.Ready)
             {
+                lock (_getMessageLastSeqLock.GetOrAdd(dataBase, _ => new object()))
                 lock (_tryCreateDatabaseLock.GetOrAdd(dataBase, _ => new object()))
                 lock (_tryInitializeLastSeqLock.GetOrAdd(dataBase, _ => new object()))
-                lock (_getMessageLastSeqLock.GetOrAdd(dataBase, _ => new object()))
                 {
                     recreationDecision = VerifyDatabaseReadyForRecreation(dataBase, purgeQueuesMinimalMBSize).GetAwaiter().GetResult();
                     if (recreationDecision.Ready)
