@@ -5,7 +5,7 @@
 //   then Bearer + header Tenant on every call (else 401 "Tenant token inválido"):
 //   POST empresa/cadastrar (ExternoId, Nome, CpfCnpj required), empresa/excluir (empty answer), usuario/cadastrar,
 //   usuario/excluir (empty answer), contratos (every EmpresaExternoId known: "Contrato cadastrado/atualizado com sucesso!"), documentos (empresa known,
-//   Arquivo base64), eventos, funcionarios/cadastrar (empresa known), funcionarios/excluir|afastar|demitir (200 with
+//   Arquivo base64), eventos, funcionarios/cadastrar (empresa known), funcionarios/excluir|afastar|demitir (empresa known; 200 with
 //   "Funcionário não encontrado." for an unknown one), previsao-ferias (empresa known),
 //   GET notificacoes-rescisao and GET agendamentos-ferias (hand out, once, what was put there), POST agendamentos-ferias/
 //   confirmar|anular|excluir and ferias/confirmar (Id of a booking handed out). An unknown empresa answers "Empresa não
@@ -161,13 +161,13 @@ namespace EContadorWeb
                 return _agendamentosEntregues.Contains(Field(json, "Id") ?? "") ? Answer(200, null) : Answer(404, "Agendamento não encontrado");
             if (Is("eventos"))
                 return string.IsNullOrWhiteSpace(Field(json, "Codigo")) ? Answer(400, "Requisição inválida: Codigo") : Answer(200, null);
+            if (!_empresas.ContainsKey(empresa ?? "")) return Answer(400, "Empresa não encontrada");
             if (Is("funcionarios/excluir") || Is("funcionarios/afastar") || Is("funcionarios/demitir"))
             {
                 if (!_funcionarios.ContainsKey(funcionario)) return Answer(200, "Funcionário não encontrado.");
                 if (Is("funcionarios/excluir")) _funcionarios.Remove(funcionario);
                 return Answer(200, null);
             }
-            if (!_empresas.ContainsKey(empresa ?? "")) return Answer(400, "Empresa não encontrada");
             if (Is("documentos"))
             {
                 try { Convert.FromBase64String(Field(json, "Arquivo") ?? ""); }

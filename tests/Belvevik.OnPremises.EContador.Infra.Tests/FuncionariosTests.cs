@@ -57,6 +57,23 @@ namespace Belvevik.OnPremises.EContador.Infra.Tests
             Assert.Equal(1, (int) EContadorFixture.Rows("SELECT situacaoid FROM belvevikecont.contratos").Single()[0]);
         }
 
+        [Fact]
+        public void AnExclusionTheApiRefusesKeepsTheLocalEmployee_AnAcceptedOneRemovesIt()
+        {
+            _fixture.Get<ISenderAppService>().Execute(CancellationToken.None).Wait();
+            _fixture.Get<IIntegracaoFuncionariosAppService>().Execute(CancellationToken.None).Wait();
+            EContadorFixture.Sql(
+                "UPDATE belvevikecont.funcionarios SET integracaocomandoid = 3",
+                "INSERT INTO belvevikecont.empresa(codigo, integracaocomandoid, situacaoid) VALUES ('0002', 0, 0)",
+                "INSERT INTO belvevikecont.funcionarios(empresacodigo, funcionariocodigo, integracaocomandoid, situacaoid) VALUES ('0002', '000456', 3, 0)");
+
+            _fixture.Get<IIntegracaoFuncionariosAppService>().Execute(CancellationToken.None).Wait();
+
+            Assert.Equal(2, EContadorFixture.Received("funcionarios/excluir").Count());
+            var kept = EContadorFixture.Rows("SELECT empresacodigo, funcionariocodigo, integracaocomandoid FROM belvevikecont.funcionarios").Single();
+            Assert.Equal(new object[] { "0002", "000456", 3 }, kept.Select(v => v is string s ? s.Trim() : v));
+        }
+
         public void Dispose() => _gps.Dispose();
     }
 }

@@ -191,10 +191,13 @@ namespace Belvevik.OnPremises.EContador.Domain.IntegracaoFuncionarios.Handlers
                 var response = _apiFuncionariosRepository.Excluir(clienteConfig.CodigoCrm.ToString(), clienteConfig.Cnpj.ToString(), funcionarioRequest) ?? string.Empty;
                 var status = _retornoIntegracao.RetornaSituacao(response, funcionario.IntegracaoComandoId);
 
-                _integracaoFuncionarioRepository.Delete(funcionario.EmpresaExternoId, funcionario.Codigo);
-                _integracaoPrevisaoFeriasRepository.Remover(funcionario.EmpresaExternoId, funcionario.Codigo);
-                _integracaoFeriasRepository.Remover(funcionario.EmpresaExternoId, funcionario.Codigo);
-                _integracaoNotificacaoDeRescisaoRepository.Remover(funcionario.EmpresaExternoId, funcionario.Codigo);
+                if (status == StatusIntegracao.Sucesso || response.Contains("Funcionário não encontrado."))
+                {
+                    _integracaoFuncionarioRepository.Delete(funcionario.EmpresaExternoId, funcionario.Codigo);
+                    _integracaoPrevisaoFeriasRepository.Remover(funcionario.EmpresaExternoId, funcionario.Codigo);
+                    _integracaoFeriasRepository.Remover(funcionario.EmpresaExternoId, funcionario.Codigo);
+                    _integracaoNotificacaoDeRescisaoRepository.Remover(funcionario.EmpresaExternoId, funcionario.Codigo);
+                }
 
                 log.Mensagem = response;
             }
