@@ -58,6 +58,14 @@ namespace Telvorix.AnalirLight.Tests
         }
 
         [Fact]
+        public async Task SignIn_OfALoginWithALetterBeyondLatin1_IsCachedAndReadBack()
+        {
+            await SignIn("operadora.łucja");
+
+            Assert.Equal("operadora.łucja", Get<ILoginCacheService>().Get());
+        }
+
+        [Fact]
         public async Task QueuedDeclaracao_IsUploadedWithTaxpayerData()
         {
             await SignIn("operador.upload");

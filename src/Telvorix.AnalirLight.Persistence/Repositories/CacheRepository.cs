@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 using Newtonsoft.Json;
 using Telvorix.AnalirLight.Contracts.Persistence;
 using Telvorix.AnalirLight.Persistence.Models;
@@ -39,7 +40,7 @@ namespace Telvorix.AnalirLight.Persistence.Repositories
                 return;
             }
 
-            var data = value.Select(c => Convert.ToByte(c)).ToArray();
+            var data = Encoding.UTF8.GetBytes(value);
             data = Crypto.ProtectDataForCurrentLoggedUser(data);
 
             this.SetValueBlob(key, data);
@@ -54,7 +55,7 @@ namespace Telvorix.AnalirLight.Persistence.Repositories
             result = Crypto.UnprotectDataForCurrentLoggedUser(result);
             if (result == null)
                 return null;
-            return new string(result.Select(b => Convert.ToChar(b)).ToArray());
+            return Encoding.UTF8.GetString(result);
         }
 
         public T Get<T>(string key)
@@ -67,7 +68,7 @@ namespace Telvorix.AnalirLight.Persistence.Repositories
             if (data == null)
                 return result;
 
-            var jsonData = new string(data.Select(b => Convert.ToChar(b)).ToArray());
+            var jsonData = Encoding.UTF8.GetString(data);
             if (jsonData != null)
             {
                 try
