@@ -134,8 +134,8 @@ namespace Telvorix.Core.Data.BtrieveClient.Factory
             builder.AppendFormat(" '{0}' as [IsProtected],", isProtected);
             builder.AppendFormat(" '{0}' as [Owner],", Escape(password));
             builder.Append("[cmpNomeArquivo3] AS [FileName], ");
-            builder.Append("[cmpTamanhoPagina] AS [BufferSize], ");
-            builder.Append("[cmpTamBuffer] AS [PageSize] ");
+            builder.Append("[cmpTamanhoPagina] AS [PageSize], ");
+            builder.Append("[cmpTamBuffer] AS [BufferSize] ");
             builder.Append(" FROM ");
             builder.Append(" [tabArquivosHeader] ");
             builder.Append(" WHERE ");
