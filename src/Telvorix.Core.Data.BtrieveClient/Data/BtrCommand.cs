@@ -214,6 +214,7 @@ namespace Telvorix.Core.Data.BtrieveClient.Data
                         updateResult.AddError(new BtrException(status), key);
                         continue;
                     }
+                    continue;
                 }
 
                 updateResult.AddSuccess(key);
