@@ -22,7 +22,7 @@ namespace Telvorix.Integra.Local.Infra
             {
                 return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value.Trim());
             }
-            catch (Exception e) when (e is FormatException || e is NotSupportedException || e is ArgumentException || e is UriFormatException)
+            catch (Exception e) when (e is FormatException || e is NotSupportedException || e is ArgumentException || e is UriFormatException || e.InnerException is FormatException)
             {
                 IntegraLogger.Instance.Warning(nameof(ConfigurationManagerHelper), $"Valor inválido '{value}' na chave '{key}', usado o padrão '{defaultValue}'.");
                 return defaultValue;
