@@ -84,7 +84,7 @@ namespace Telvorix.AnalirLight.Publication
 
 
             fileWatcher = new FileWatcherViewModel(_eventBus, _logger, _repository);
-            fileWatcher.AddFileWatcherOnDirectory(watcher, watcherFolder);
+            fileWatcher.AddFileWatcherOnDirectory(ref watcher, ref watcherFolder);
         }
 
         private FileSystemWatcher watcher;

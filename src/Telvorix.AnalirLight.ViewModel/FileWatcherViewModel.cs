@@ -59,7 +59,7 @@ namespace Telvorix.AnalirLight.ViewModel
             userContext = _repository.Get<UserContext>().FirstOrDefault();
         }
 
-        public void AddFileWatcherOnDirectory(FileSystemWatcher watcher, FileSystemWatcher watcherFolder)
+        public void AddFileWatcherOnDirectory(ref FileSystemWatcher watcher, ref FileSystemWatcher watcherFolder)
         {
             var anoBase = TelvorixDepedencyContainer.Get<IConfigurationLocator>().GetConfigValue("Telvorix.AnalirAnoBase").ToString();
             if (Directory.Exists(watcherPath) && Directory.Exists(watcherPath + "\\IRPF"+ anoBase + "\\aplicacao\\dados"))
